@@ -1,0 +1,13 @@
+// Stands in for UnityEngine.Debug: log lines go to the console (errors to stderr).
+using System;
+
+namespace UnityEngine
+{
+    public static class Debug
+    {
+        public static void Log(object message) { Console.WriteLine(message); }
+        public static void LogWarning(object message) { Console.WriteLine("Warning: " + message); }
+        public static void LogError(object message) { Console.Error.WriteLine("Error: " + message); }
+        public static void LogException(Exception e) { Console.Error.WriteLine(e); }
+    }
+}
