@@ -250,7 +250,7 @@ namespace TGServer.Libary
                                             // degrees left or right at random, rather than
                                             // following its surface normal.
                                             curTargetAngle = curTargetAngle + (float)(Math.PI / 4) *
-                                             (TGServer.Library.Utils.GeneralFunctions.GetRandomInt(1) == 0 ? -1 : 1);
+                                             (TGServer.Library.Utils.GeneralFunctions.GetRandomInt(2) == 0 ? -1 : 1);
                                         }
                                         else
                                         {
