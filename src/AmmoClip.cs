@@ -23,7 +23,7 @@ public class AmmoClip : MonoBehaviour
         ammo[1].SetActive(false);
         ammo[0].SetActive(false);
 
-        if (cnt == 3)
+        if (cnt >= 3)
         {
             ammo[2].SetActive(true);
         }

@@ -386,6 +386,30 @@ public class BTInventory : MonoBehaviour
         scrollToNew = true;
     }
 
+    /// <summary>
+    /// Like GetFreeTank(), with the new tank at the given level; 0 keeps the table's start level.
+    /// </summary>
+    public void GetFreeTank(int level)
+    {
+        SetupTankSelector();
+
+        var tank = BTMainUI.Instance.gamedata.data.tankData[tankSelector.Select()];
+
+        BTInventoryData newData = new BTInventoryData();
+        newData.tankID = tank.id;
+        newData.tankLevel = level > 0 ? level : tank.start_level;
+        newData.isNew = true;
+        BTPlayerData.Intance.InventoryAdd(newData);
+        sortMode1 = false;
+
+        Setup();
+        BTPlayerData.Save();
+
+        BTMainUI.Instance.popups[17].GetComponent<BTGachaPopup>().target = newData;
+        BTMainUI.Instance.OpenPopup(BTPOPUP.GETGACHA);
+        scrollToNew = true;
+    }
+
     public void MergeTankPopup()
     {
         if (selectedData != null && upgradeData != null)

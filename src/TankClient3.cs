@@ -19,7 +19,7 @@ using UnityEngine.Audio;
 using TGServer.Server.Managers;
 using System.Collections.Concurrent;
 using Firebase.Analytics;
-using TGServer.Server.GameRoom;
+using Ixranix.Core.Logging;
 using System.Runtime;
 using Lean;
 using Lean.Localization;

@@ -1,0 +1,35 @@
+using System.Threading;
+using Lidgren.Network;
+
+/// <summary>
+/// The game's NetClient. For the single-player game it keeps the receive callback in receiveCallback
+/// instead of registering it, and TankClient3.LateUpdate calls it on the main thread every frame.
+/// </summary>
+public class BTNetClient : NetClient
+{
+	public SendOrPostCallback receiveCallback;
+	readonly bool isSingle;
+
+	public BTNetClient(NetPeerConfiguration config, bool isSingle) : base(config)
+	{
+		this.isSingle = isSingle;
+	}
+
+	public override void RegisterReceivedCallback(SendOrPostCallback callback)
+	{
+		if (isSingle) {
+			receiveCallback = callback;
+		} else {
+			base.RegisterReceivedCallback(callback);
+		}
+	}
+
+	public override void UnregisterReceivedCallback(SendOrPostCallback callback)
+	{
+		if (isSingle) {
+			receiveCallback = null;
+		} else {
+			base.UnregisterReceivedCallback(callback);
+		}
+	}
+}

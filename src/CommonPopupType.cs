@@ -1,0 +1,7 @@
+public enum CommonPopupType
+{
+    SIMPLE,
+    YESNO,
+    YESNO_TIMER,
+    WAITING,
+}

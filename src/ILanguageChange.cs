@@ -1,0 +1,4 @@
+public interface ILanguageChange
+{
+    void OnLanguageChange();
+}

@@ -1,0 +1,8 @@
+/// <summary>
+/// Where a loaded leaderboard page starts.
+/// </summary>
+public enum SPStartPosition
+{
+    TopScores,
+    PlayerCentered,
+}

@@ -1,0 +1,7 @@
+/// <summary>
+/// The environment LogManager logs for.
+/// </summary>
+public enum TargetEnvironment
+{
+	Test
+}

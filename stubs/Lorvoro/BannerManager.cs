@@ -1,0 +1,54 @@
+// Stands in for Lorvoro.BannerManager, the client of the banner service: no server here, so it holds one
+// banner whose blank placeholder image sits in the cache (temporaryCachePath/Md5Sum(banner_url)) as a
+// downloaded one would; a caller may set lastBanner to another.
+using System.IO;
+using System.Security.Cryptography;
+using System.Text;
+using UnityEngine;
+
+namespace Lorvoro
+{
+    public class BannerManager
+    {
+        public class Banner
+        {
+            public string banner_url;
+            public string target_url;
+
+            public Texture2D Texture
+            {
+                get
+                {
+                    Texture2D ret;
+                    LoadTextureToFile(Md5Sum(banner_url), out ret);
+                    return ret;
+                }
+            }
+        }
+
+        static BannerManager instance;
+        static BannerManager() { EngineHost.Resetting += () => instance = null; }
+        public static BannerManager Instance { get { return instance ?? (instance = new BannerManager()); } }
+
+        public Banner lastBanner;
+
+        BannerManager()
+        {
+            lastBanner = new Banner { banner_url = "http://127.0.0.1/banner.png", target_url = "http://127.0.0.1/" };
+            File.WriteAllBytes(Path.Combine(Application.temporaryCachePath, Md5Sum(lastBanner.banner_url)), new byte[0]);
+        }
+
+        public static string Md5Sum(string text)
+        {
+            return System.Convert.ToHexString(MD5.HashData(Encoding.UTF8.GetBytes(text))).ToLowerInvariant();
+        }
+
+        /// <summary>Reads the cached image file into a texture; false when it is not cached.</summary>
+        public static bool LoadTextureToFile(string file, out Texture2D texture)
+        {
+            string path = Path.Combine(Application.temporaryCachePath, file);
+            texture = File.Exists(path) ? new Texture2D(1, 1) { name = file } : null;
+            return texture != null;
+        }
+    }
+}
