@@ -8,6 +8,7 @@ using TMPro;
 using UnityEngine;
 using UnityEngine.UI;
 using Object = UnityEngine.Object;
+using static SceneParts;
 
 public static class InGameScene
 {
@@ -260,23 +261,6 @@ public static class InGameScene
 		pool.Prefab = prefab;
 		pool.Preload = preload;
 		return pool;
-	}
-
-	static Sprite[] Sprites(int count, Func<int, string> name)
-	{
-		Sprite[] sprites = new Sprite[count];
-		for (int i = 0; i < count; i++) {
-			sprites[i] = new Sprite { name = name(i) };
-		}
-		return sprites;
-	}
-
-	static GameObject Node(Transform parent, string name, bool active = true)
-	{
-		GameObject go = new GameObject(name);
-		go.transform.SetParent(parent, false);
-		go.SetActive(active);
-		return go;
 	}
 
 	static T Add<T>(Transform parent, string name) where T : Component

@@ -9,6 +9,7 @@ using UnityEngine;
 using UnityEngine.Events;
 using UnityEngine.EventSystems;
 using UnityEngine.UI;
+using static SceneParts;
 
 public static class MenuScene
 {
@@ -288,24 +289,6 @@ public static class MenuScene
         swap.onImage = new Sprite { name = "sound_on" };
         swap.offImage = new Sprite { name = "sound_off" };
         toggle.onValueChanged.AddListener(onChange);
-    }
-
-    static Sprite[] Sprites(int count, Func<int, string> name)
-    {
-        var sprites = new Sprite[count];
-        for (int i = 0; i < count; i++)
-        {
-            sprites[i] = new Sprite { name = name(i) };
-        }
-        return sprites;
-    }
-
-    static GameObject Node(Transform parent, string name, bool active = true)
-    {
-        var go = new GameObject(name);
-        go.transform.SetParent(parent, false);
-        go.SetActive(active);
-        return go;
     }
 
     static T Add<T>(Transform on) where T : Component { return on.gameObject.AddComponent<T>(); }

@@ -361,7 +361,10 @@ public class BTInventory : MonoBehaviour
         }
     }
 
-    public void GetFreeTank()
+    /// <summary>
+    /// level is the new tank's level; 0 keeps the table's start level.
+    /// </summary>
+    public void GetFreeTank(int level = 0)
     {
         // Builds the selector if Awake has not run yet, for example when called from another
         // popup.
@@ -371,7 +374,7 @@ public class BTInventory : MonoBehaviour
 
         BTInventoryData newData = new BTInventoryData();
         newData.tankID = BTMainUI.Instance.gamedata.data.tankData[index].id;
-        newData.tankLevel = BTMainUI.Instance.gamedata.data.tankData[index].start_level;
+        newData.tankLevel = level > 0 ? level : BTMainUI.Instance.gamedata.data.tankData[index].start_level;
         newData.isNew = true;
         BTPlayerData.Intance.InventoryAdd(newData);
         // Resets to the uid order so the new tank appears at the top.
@@ -381,30 +384,6 @@ public class BTInventory : MonoBehaviour
         BTPlayerData.Save();
 
         // The target must be set before opening the popup, because its OnEnable reads it.
-        BTMainUI.Instance.popups[17].GetComponent<BTGachaPopup>().target = newData;
-        BTMainUI.Instance.OpenPopup(BTPOPUP.GETGACHA);
-        scrollToNew = true;
-    }
-
-    /// <summary>
-    /// Like GetFreeTank(), with the new tank at the given level; 0 keeps the table's start level.
-    /// </summary>
-    public void GetFreeTank(int level)
-    {
-        SetupTankSelector();
-
-        var tank = BTMainUI.Instance.gamedata.data.tankData[tankSelector.Select()];
-
-        BTInventoryData newData = new BTInventoryData();
-        newData.tankID = tank.id;
-        newData.tankLevel = level > 0 ? level : tank.start_level;
-        newData.isNew = true;
-        BTPlayerData.Intance.InventoryAdd(newData);
-        sortMode1 = false;
-
-        Setup();
-        BTPlayerData.Save();
-
         BTMainUI.Instance.popups[17].GetComponent<BTGachaPopup>().target = newData;
         BTMainUI.Instance.OpenPopup(BTPOPUP.GETGACHA);
         scrollToNew = true;
