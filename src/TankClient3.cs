@@ -777,7 +777,6 @@ public class TankClient3 : MonoBehaviour {
 
 	void OpenResultPopup(bool isExit = false) {
 		isResurrectionConnect = false;
-		continueCount = 0;
 		continueGoldCount = 0;
 		continueAdCount = 0;
 		if (isExit && continueCount == 0 && myTank.killcount == 0) {
@@ -785,6 +784,7 @@ public class TankClient3 : MonoBehaviour {
 		} else {
 			BTMainUI.Instance.ResultUpdate(continueKill + (int)myTank.killcount, (int)myTank.curLEVEL);
 		}
+		continueCount = 0;
 
 		continueKill = 0;
 

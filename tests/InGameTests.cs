@@ -193,6 +193,28 @@ public class InGameTests : IDisposable
     }
 
     [Fact]
+    public void Quit_AfterContinueWithoutKill_ResultShowsLevel()
+    {
+        Play();
+        Tank bot = Bots(1)[0];
+        Place(Mine, 0, 0);
+        Blast(bot, Mine, 10000);
+        s.Until(() => Game.PopupContinue.gameObject.activeSelf, 10, "the continue popup");
+        s.Press("GameCanvas/PopupContinue/root/center/continue_BG/yes_btn");
+        s.Until(InMatch, 10, "the match again");
+        EngineHost.PressKey(KeyCode.Escape);
+        s.Step();
+        EngineHost.ReleaseKey(KeyCode.Escape);
+        s.Step();
+        int level = Game.myTank.curLEVEL;
+        s.Press("GameCanvas/PopupExit/root/center/yes_btn");
+        s.Until(() => s.Menu.currentPopup == s.Menu.popups[(int)BTPOPUP.RESULT], 5, "the result");
+        // A pickup may still level the tank up before the result.
+        Assert.InRange(int.Parse(s.Menu.resultLevel.text), level, level + 1);
+        s.NoExceptions();
+    }
+
+    [Fact]
     public void Notifications_ItemPickupAndBossNotice()
     {
         Play();

@@ -307,6 +307,32 @@ public class ServerTests : IDisposable
     }
 
     [Fact]
+    public void GiftBoxExpItem_GivesWhatTheNextLevelNeeds()
+    {
+        TestClient c = Connect();
+        c.Login("alice", 0, 3, new TankResurrectionData { curLEVEL = 2 });
+        lock (room)
+        {
+            TankOf(c).curEXP = server.GameDataContainer.levelNewData[1].needEXP + 5;
+            TankOf(c).lastItemIdx = Array.FindIndex(server.GameDataContainer.itemData, i => i.type == "exp");
+        }
+        Assert.True(c.WaitMe(t => t.level == 3));
+    }
+
+    [Fact]
+    public void GiftBoxes_TakenFromLowSlot_RefillToItemMax()
+    {
+        TestClient c = Join("alice");
+        Set("ITEM_TIME", 0);
+        ItemManager items = room._itemManager;
+        int max = server.GameDataContainer.gameSetting.GetData("ITEM_MAX");
+        Item box = null;
+        Assert.True(c.Until(() => { lock (room) return (box = items.itemArray[items.MaxItemCount]) != null && items.newItemCount == max; }));
+        Place(c, box.position.X, box.position.Y);
+        Assert.True(c.Until(() => { lock (room) return items.itemArray[items.MaxItemCount] != box && items.newItemCount == max; }));
+    }
+
+    [Fact]
     public void Bots_FillRoomAndMove_SavedBotsComeBack()
     {
         server.maxPlayer = 4;

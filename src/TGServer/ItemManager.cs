@@ -453,14 +453,14 @@ namespace TGServer
         }
 
         /// <summary>
-        /// Fills special slots MaxItemCount + newItemCount up to ITEM_MAX with RANDOM_ITEM drops,
+        /// Fills the empty special slots MaxItemCount to MaxItemCount + ITEM_MAX with RANDOM_ITEM drops,
         /// one per ITEM_TIME unless fewer than ITEM_MIN exist.
         /// </summary>
         private void MakeNewRandomItem(GameServer server)
         {
             if (this.newItemCount < ITEM_MAX)
             {
-                for (uint i = (uint)newItemCount; i < ITEM_MAX; i++)
+                for (uint i = 0; i < ITEM_MAX; i++)
                 {
                     uint slot = MaxItemCount + i;
                     if (this.itemArray[slot] == null)

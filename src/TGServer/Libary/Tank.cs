@@ -1413,9 +1413,9 @@ namespace TGServer.Libary
                         case "exp":
                             if (curLEVEL != currentRoom._server.GameDataContainer.levelNewData.Length)
                             {
-                                // The exp item grants the EXP gap given by this level's needEXP.
+                                // The exp item grants the EXP still needed for the next level.
                                 // It is skipped at the last level.
-                                int getExp = currentRoom._server.GameDataContainer.levelNewData[curLEVEL - 1].needEXP - curEXP;
+                                int getExp = currentRoom._server.GameDataContainer.levelNewData[curLEVEL].needEXP - curEXP;
                                 GetEXP(getExp);
                             }
                             lastItemIdx = -1;
