@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using FarseerPhysics.Dynamics;
 using Lidgren.Network;
 using Microsoft.Xna.Framework;
 using TGDataCommon;
@@ -86,6 +87,23 @@ public class ServerTests : IDisposable
             t.invincibilityTime = 0;
         }
         Assert.True(c.WaitMe(t => Math.Abs(t.x - x) < 0.5f && Math.Abs(t.y - y) < 0.5f));
+    }
+
+    /// <summary>
+    /// True if no rock of the map ahead of (fromX, fromY) comes within a tank's reach of the line to (x, y):
+    /// a tank put at (x, y) is not pushed off, one driving along the line is not stopped.
+    /// </summary>
+    bool Clear(float x, float y, float fromX, float fromY)
+    {
+        FVector2 a = new FVector2(fromX, fromY), d = new FVector2(x, y) - a;
+        lock (room)
+        {
+            return room.world.BodyList.All(o =>
+            {
+                float t = FVector2.Dot(o.Position - a, d) / Math.Max(d.LengthSquared(), 1e-6f);
+                return o.BodyType != BodyType.Static || t < 0 || FVector2.Distance(a + d * Math.Min(t, 1), o.Position) > o.FixtureList[0].Shape.Radius + 2;
+            });
+        }
     }
 
     /// <summary>
@@ -223,8 +241,9 @@ public class ServerTests : IDisposable
     {
         TestClient c = Join("alice");
         server.GameDataContainer.levelNewData[1].needEXP = 1;
-        Assert.True(c.Until(() => c.items.Values.Any(i => i.type == (byte)ItemType.PIZZA)));
-        TestClient.ItemState pizza = c.items.Values.First(i => i.type == (byte)ItemType.PIZZA);
+        Func<TestClient.ItemState, bool> free = i => i.type == (byte)ItemType.PIZZA && Clear(i.x, i.y, i.x, i.y);
+        Assert.True(c.Until(() => c.items.Values.Any(free)));
+        TestClient.ItemState pizza = c.items.Values.First(free);
         Place(c, pizza.x, pizza.y);
 
         NetIncomingMessage up = c.Wait(ToClientPacketID.S_TANKLEVEL);
@@ -299,9 +318,10 @@ public class ServerTests : IDisposable
     public void Items_SentAroundClient_DrivingOntoPizzaGivesExp()
     {
         TestClient c = Join("alice");
-        Assert.True(c.Until(() => c.items.Values.Any(i => i.type == (byte)ItemType.PIZZA)));
+        Func<TestClient.ItemState, bool> ahead = i => i.type == (byte)ItemType.PIZZA && Clear(i.x, i.y, c.Me.x, c.Me.y);
+        Assert.True(c.Until(() => c.items.Values.Any(ahead)));
         TestClient.TankState me = c.Me;
-        TestClient.ItemState pizza = c.items.Values.Where(i => i.type == (byte)ItemType.PIZZA)
+        TestClient.ItemState pizza = c.items.Values.Where(ahead)
             .OrderBy(i => (i.x - me.x) * (i.x - me.x) + (i.y - me.y) * (i.y - me.y)).First();
         Assert.True(c.DriveTo(pizza.x, pizza.y, t => t.exp > me.exp));
     }
@@ -327,9 +347,17 @@ public class ServerTests : IDisposable
         ItemManager items = room._itemManager;
         int max = server.GameDataContainer.gameSetting.GetData("ITEM_MAX");
         Item box = null;
-        Assert.True(c.Until(() => { lock (room) return (box = items.itemArray[items.MaxItemCount]) != null && items.newItemCount == max; }));
+        // Every slot but the top one is low; the first box with room for the tank is taken.
+        Assert.True(c.Until(() =>
+        {
+            lock (room)
+            {
+                box = items.itemArray.Skip((int)items.MaxItemCount).Take(max - 1).FirstOrDefault(b => b != null && Clear(b.position.X, b.position.Y, b.position.X, b.position.Y));
+                return box != null && items.newItemCount == max;
+            }
+        }));
         Place(c, box.position.X, box.position.Y);
-        Assert.True(c.Until(() => { lock (room) return items.itemArray[items.MaxItemCount] != box && items.newItemCount == max; }));
+        Assert.True(c.Until(() => { lock (room) return items.itemArray[box.uid] != box && items.newItemCount == max; }));
     }
 
     [Fact]
@@ -375,6 +403,8 @@ public class ServerTests : IDisposable
             boss.hp = 1;
             boss.tankbody.LinearVelocity = FVector2.Zero;
             boss.lastMoveCommandTime = 0;
+            // Clear of the rocks, with room for its killer 10 to the left.
+            boss.tankbody.SetTransform(new FVector2(10, -100), 0);
         }
         Assert.NotNull(c.Wait(ToClientPacketID.S_BOSSLOCATE, m => Math.Abs(m.ReadFloat() - boss.tankbody.Position.X) + Math.Abs(m.ReadFloat() - boss.tankbody.Position.Y) < 0.1f));
 
@@ -410,26 +440,27 @@ public class ServerTests : IDisposable
     {
         TestClient a = Join("alice"), b = Join("bob");
         Place(a, 50, 50);
-        Place(b, 0, 0);
+        // Away from the centre, where random pizzas crowd and would level b up.
+        Place(b, 0, -100);
         Tank ta = TankOf(a), tb = TankOf(b);
         float hp = tb.hp, reach = 2 + tb.radius * tb.lastScale;
 
-        Blast(ta, reach + 0.05f, 0);
-        Blast(tb, 0, 0);
+        Blast(ta, reach + 0.05f, -100);
+        Blast(tb, 0, -100);
         Assert.Equal(hp, tb.hp);
         lock (room)
         {
             tb.invincibilityTime = 5;
         }
         Assert.True(b.Until(() => tb.isInvincibility));
-        Blast(ta, 0, 0);
+        Blast(ta, 0, -100);
         Assert.Equal(hp, tb.hp);
         lock (room)
         {
             tb.invincibilityTime = 0;
         }
         Assert.True(b.Until(() => !tb.isInvincibility));
-        Blast(ta, reach - 0.05f, 0);
+        Blast(ta, reach - 0.05f, -100);
         Assert.Equal(hp - 10, tb.hp);
     }
 
