@@ -46,7 +46,7 @@ public static class MenuScene
         ui.rankIconNew = Node(ui.rankIcon.transform, "New", false);
         ui.flagIcon = Img(main, "Flag");
         ui.tankPreview = Img(main, "TankPreview");
-        foreach (BTPOPUP p in new[] { BTPOPUP.INVENTORY, BTPOPUP.DAILY, BTPOPUP.MISSION3DAY, BTPOPUP.RANK_POPUP, BTPOPUP.GIFT,
+        foreach (BTPOPUP p in new[] { BTPOPUP.INVENTORY, BTPOPUP.MISSION3DAY, BTPOPUP.RANK_POPUP, BTPOPUP.GIFT,
             BTPOPUP.LANGUAGE, BTPOPUP.FLAG, BTPOPUP.HELP, BTPOPUP.SETTING, BTPOPUP.BANNER })
         {
             Btn(main, p + "Btn", () => ui.OpenPopup(p)).gameObject.AddComponent<OnClickPlaySound>();
@@ -233,6 +233,8 @@ public static class MenuScene
         GameObject go = EngineHost.CreatePrefab("SoundManager");
         var sound = go.AddComponent<SoundManager>();
         sound.AudioSourceInst = go.AddComponent<AudioSource>();
+        sound.AudioSourceInst.clip = AudioClip.Create("bgm", 44100, 1, 44100, false);
+        sound.AudioSourceInst.loop = true;
         sound.FXSourceInst = go.AddComponent<AudioSource>();
         sound.FXLoopSourceInst = go.AddComponent<AudioSource>();
         sound.AudioDatas = new AudioClip[20];

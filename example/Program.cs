@@ -14,7 +14,7 @@ using UnityEngine.EventSystems;
 public static class Program
 {
     const float FrameTime = 1f / 30f;
-    const string Help = "commands: press NAME|PATH [N] | stick ANGLE | release | fire | boost | esc | wait SECONDS | show | help | quit";
+    const string Help = "commands: press NAME|PATH [N] | stick ANGLE | release | fire | boost | esc | pause | resume | wait SECONDS | show | help | quit";
 
     static readonly ConcurrentQueue<string> commands = new ConcurrentQueue<string>();
     static TextWriter screenOut;
@@ -107,6 +107,8 @@ public static class Program
                 case "fire": Press("Ingame/FireBtn", 1); break;
                 case "boost": Press("Ingame/BoosterBtn", 1); break;
                 case "esc": EngineHost.PressKey(KeyCode.Escape); releaseEscape = true; break;
+                case "pause": EngineHost.Pause(true); break;
+                case "resume": EngineHost.Pause(false); break;
                 case "wait": waitUntil = Time.unscaledTime + float.Parse(w[1], CultureInfo.InvariantCulture); break;
                 case "show": lastScreen = null; break;
                 case "quit": quit = true; break;

@@ -4,10 +4,11 @@ using Lidgren.Network;
 /// <summary>
 /// The game's NetClient. For the single-player game it keeps the receive callback in receiveCallback
 /// instead of registering it, and TankClient3.LateUpdate calls it on the main thread every frame.
+/// An online client's receiveCallback does nothing: its callback is registered.
 /// </summary>
 public class BTNetClient : NetClient
 {
-	public SendOrPostCallback receiveCallback;
+	public SendOrPostCallback receiveCallback = state => { };
 	readonly bool isSingle;
 
 	public BTNetClient(NetPeerConfiguration config, bool isSingle) : base(config)

@@ -996,6 +996,9 @@ public class TankClient3 : MonoBehaviour {
 
 	public void OnApplicationPause(bool pause) {
 		appIsPause = pause;
+		if (isSingleGame) {
+			ServerManager.ServerPause(pause);
+		}
 	}
 
 	public void OnApplicationFocus(bool focus) {

@@ -328,6 +328,8 @@ public class TankPlayer2 : MonoBehaviour
 			curAmmo++;
 			lastReloadTime = Time.time;
 			tc.SetAmmo();
+			// A last round that the server refused sends no S_FIRE: the button comes back with the next round.
+			tc.reloadBtn.interactable = true;
 		}
 		tc.reloadSlider.fillAmount = curAmmo < Data.ammoclip ? (Time.time - lastReloadTime) / reloadTime : 0;
 	}

@@ -141,6 +141,40 @@ public class InGameTests : IDisposable
     }
 
     [Fact]
+    public void Fire_RefusedLastRound_ButtonComesBackWithTheNextRound()
+    {
+        Play();
+        lock (Room)
+        {
+            Mine.invincibilityTime = 100;
+        }
+        s.Until(() => Game.myTank.curAmmo == 1, 5, "a round");
+        s.Press("GameCanvas/Ingame/FireBtn");
+        s.Step();
+        Assert.False(Game.reloadBtn.interactable);
+        s.Until(() => Game.myTank.curAmmo == 2, 5, "the next round");
+        Assert.True(Game.reloadBtn.interactable);
+        s.NoExceptions();
+    }
+
+    [Fact]
+    public void Pause_StopsTheSingleGameServerUntilResumed()
+    {
+        Play();
+        EngineHost.Pause(true);
+        double now;
+        lock (Room)
+        {
+            now = Room.Now;
+        }
+        System.Threading.Thread.Sleep(300);
+        Assert.Equal(now, Room.Now);
+        EngineHost.Pause(false);
+        s.Until(() => Room.Now > now, 2, "the room running again");
+        s.NoExceptions();
+    }
+
+    [Fact]
     public void Die_ContinueWithGoldKeepsLevel_ThenResultCountsKills()
     {
         Play();

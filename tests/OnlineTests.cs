@@ -74,6 +74,19 @@ public class OnlineTests : IDisposable
 	}
 
 	[Fact]
+	public void ListedServerDown_TimesOutThenPlaysOffline()
+	{
+		s = new ClientScene();
+		MasterServerManager.Instance.lastBestServer = new GameServerInfo { hostInfo = new[] { new IPEndPoint(IPAddress.Loopback, GAME_PORT) } };
+
+		s.Game.OnConnect();
+		Assert.False(s.Game.isSingleGame);
+		s.Until(() => s.Game.myTank != null, 15, "my tank");
+		Assert.True(s.Game.isSingleGame);
+		s.NoExceptions();
+	}
+
+	[Fact]
 	public void MasterServerManager_BestIsFewestPlayers()
 	{
 		using UdpClient master = new UdpClient(new IPEndPoint(IPAddress.Loopback, MASTER_PORT));

@@ -289,6 +289,15 @@ public class ServerTests : IDisposable
         Assert.Equal(1, info.ReadInt32());
         Assert.Equal((c.uid, 5u, 1u, 1u, 1u), ReadUpgrade(info));
         Assert.Equal(1, TankOf(c).GetUpgradePoint());
+
+        // One who was the boss comes back in the tank it logs in with; only BossManager makes a boss.
+        TestClient b = Connect();
+        b.Login("bob", 2, 3, new TankResurrectionData { tankDataIdx = server.GameDataContainer.GetBossTankIDX(), curLEVEL = 65 });
+        Assert.Equal(2, b.Me.tankIdx);
+        lock (room)
+        {
+            Assert.DoesNotContain(room.tanks, t => t != null && t.isBoss);
+        }
     }
 
     [Fact]

@@ -1,6 +1,7 @@
 // Stands in for Lorvoro.BannerManager, the client of the banner service: no server here, so it holds one
-// banner whose blank placeholder image sits in the cache (temporaryCachePath/Md5Sum(banner_url)) as a
-// downloaded one would; a caller may set lastBanner to another.
+// banner (the game's BANNER, src/Lorvoro/BannerDataStruct.cs, built into this library) whose blank placeholder
+// image sits in the cache (temporaryCachePath/Md5Sum(banner_url)) as a downloaded one would; a caller may set
+// lastBanner to another.
 using System.IO;
 using System.Security.Cryptography;
 using System.Text;
@@ -10,31 +11,15 @@ namespace Lorvoro
 {
     public class BannerManager
     {
-        public class Banner
-        {
-            public string banner_url;
-            public string target_url;
-
-            public Texture2D Texture
-            {
-                get
-                {
-                    Texture2D ret;
-                    LoadTextureToFile(Md5Sum(banner_url), out ret);
-                    return ret;
-                }
-            }
-        }
-
         static BannerManager instance;
         static BannerManager() { EngineHost.Resetting += () => instance = null; }
         public static BannerManager Instance { get { return instance ?? (instance = new BannerManager()); } }
 
-        public Banner lastBanner;
+        public BANNER lastBanner;
 
         BannerManager()
         {
-            lastBanner = new Banner { banner_url = "http://127.0.0.1/banner.png", target_url = "http://127.0.0.1/" };
+            lastBanner = new BANNER { banner_url = "http://127.0.0.1/banner.png", target_url = "http://127.0.0.1/" };
             File.WriteAllBytes(Path.Combine(Application.temporaryCachePath, Md5Sum(lastBanner.banner_url)), new byte[0]);
         }
 

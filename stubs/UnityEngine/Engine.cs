@@ -58,15 +58,16 @@ namespace UnityEngine
             Debug.LogException(e);
         }
 
-        // ---- activation: Awake once when first live, OnEnable/OnDisable on every change of "live and enabled"
+        // ---- activation: Awake once when first live (an AudioSource's play on awake too), OnEnable/OnDisable on every change of "live and enabled"
 
         internal static void Refresh(GameObject go)
         {
-            foreach (var b in go.GetComponentsInChildren<MonoBehaviour>(true)) Refresh(b);
+            foreach (var b in go.GetComponentsInChildren<Behaviour>(true)) Refresh(b);
         }
 
         internal static void Refresh(Component c)
         {
+            if (c is AudioSource a && a.enabled && a.gameObject.live) a.Awake();
             if (!(c is MonoBehaviour b)) return;
             bool live = !b.destroyed && b.gameObject.live;
             if (live && !b.awoken)

@@ -135,8 +135,13 @@ namespace UnityEngine
             Engine.ForEachRunning(b => Engine.Call(b, "OnApplicationFocus", !paused));
         }
 
-        /// <summary>Sends OnApplicationQuit to every running behaviour.</summary>
-        public static void Quit() { Engine.ForEachRunning(b => Engine.Call(b, "OnApplicationQuit")); }
+        /// <summary>Sends OnApplicationQuit to every running behaviour, then destroys every scene object (OnDisable, OnDestroy).</summary>
+        public static void Quit()
+        {
+            Engine.ForEachRunning(b => Engine.Call(b, "OnApplicationQuit"));
+            foreach (var go in Engine.objects.ToArray())
+                if (!go.destroyed && go.sceneData != null && go.transform.parent == null) go.DestroyNow();
+        }
 
         /// <summary>Drops every object, coroutine, prefab, scene, tag, layer, input and time state (no messages sent), then raises Resetting.</summary>
         public static void Reset()

@@ -1,5 +1,6 @@
 // Stands in for UnityEngine's rendering, audio and physics components and assets: property bags
-// (nothing is drawn, sounded or simulated); Camera projects with its field of view; AudioSource records Play.
+// (nothing is drawn, sounded or simulated); Camera projects with its field of view; AudioSource records Play
+// and plays on awake.
 using System;
 
 namespace UnityEngine
@@ -190,6 +191,7 @@ namespace UnityEngine
         public float volume = 1f, pitch = 1f;
         public bool loop, mute, playOnAwake = true;
         [NonSerialized] float endTime = -1f;
+        [NonSerialized] bool awoken;
 
         public bool isPlaying { get { return endTime >= 0f && (loop || Time.time < endTime); } }
 
@@ -201,6 +203,14 @@ namespace UnityEngine
 
         public void PlayOneShot(AudioClip clip) { PlayOneShot(clip, 1f); }
         public void PlayOneShot(AudioClip clip, float volumeScale) { if (clip != null) EngineHost.PlayedClips.Add(clip); }
+        // Plays the clip the first time the source is live and enabled, if playOnAwake.
+        internal void Awake()
+        {
+            if (awoken) return;
+            awoken = true;
+            if (playOnAwake && clip != null) Play();
+        }
+
         public void Stop() { endTime = -1f; }
         public void Pause() { endTime = -1f; }
     }

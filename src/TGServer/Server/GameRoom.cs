@@ -277,7 +277,8 @@ namespace TGServer.Server
         }
 
         /// <summary>
-        /// Creates a tank at a free spot. res restores a continuing player's tank, level and upgrades;
+        /// Creates a tank at a free spot. res restores a continuing player's tank, level and upgrades; one that
+        /// was the boss comes back in tankDataIdx, as only BossManager makes a boss.
         /// startHP and startKillCount a saved bot's progress.
         /// </summary>
         public Tank AddNewPlayer(uint uid, int tankDataIdx, int skinIdx, string muid, string nickname, int flagIdx, NetConnection peer,
@@ -285,7 +286,10 @@ namespace TGServer.Server
         {
             if (res != null)
             {
-                tankDataIdx = res.tankDataIdx;
+                if (IsNormalTank(res.tankDataIdx))
+                {
+                    tankDataIdx = res.tankDataIdx;
+                }
                 skinIdx = res.skinIdx;
             }
             Tank tank = new Tank(tankDataIdx, skinIdx, world, SpawnPosition(), MathHelper.WrapAngle(GeneralFunctions.GetRandomFloat() * MathHelper.TwoPi),
