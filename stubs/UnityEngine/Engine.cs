@@ -58,7 +58,8 @@ namespace UnityEngine
             Debug.LogException(e);
         }
 
-        // ---- activation: Awake once when first live (an AudioSource's play on awake too), OnEnable/OnDisable on every change of "live and enabled"
+        // ---- activation: Awake once when first live (an AudioSource's play on awake too), OnEnable/OnDisable on every
+        // change of "live and enabled"
 
         internal static void Refresh(GameObject go)
         {
