@@ -289,6 +289,15 @@ public class ServerTests : IDisposable
         Assert.Equal(1, info.ReadInt32());
         Assert.Equal((c.uid, 5u, 1u, 1u, 1u), ReadUpgrade(info));
         Assert.Equal(1, TankOf(c).GetUpgradePoint());
+        // A reload upgrade outlasts the ticks that follow it.
+        c.Send(ToServerPacketID.C_REQ_TANKUPGRADE_RELOAD, m => m.Write(c.uid));
+        Assert.NotNull(c.Wait(ToClientPacketID.S_TANKLEVEL, m => ReadUpgrade(m).reload == 2));
+        c.Wait(ToClientPacketID.S_POLLING);
+        c.Wait(ToClientPacketID.S_POLLING);
+        lock (room)
+        {
+            Assert.True(TankOf(c).reloadTime < TankOf(c).curTankData.reloadSpeed);
+        }
 
         // One who was the boss comes back in the tank it logs in with; only BossManager makes a boss.
         TestClient b = Connect();
@@ -333,6 +342,14 @@ public class ServerTests : IDisposable
         TestClient.ItemState pizza = c.items.Values.Where(ahead)
             .OrderBy(i => (i.x - me.x) * (i.x - me.x) + (i.y - me.y) * (i.y - me.y)).First();
         Assert.True(c.DriveTo(pizza.x, pizza.y, t => t.exp > me.exp));
+
+        // Moving right and up from cell (10, 10) to (11, 11) drops the old block's left column and bottom row.
+        Place(c, 10, 10);
+        double placed = room.Now;
+        Assert.True(c.Until(() => room.Now > placed + 0.2));
+        Place(c, 30, 30);
+        NetIncomingMessage deleted = c.Wait(ToClientPacketID.S_REMOVE_ITEM, m => Enumerable.Range(0, m.ReadInt32()).Select(_ => m.ReadInt32()).Contains(10 + 9 * 20));
+        Assert.Equal(new[] { 9 + 9 * 20, 10 + 9 * 20, 11 + 9 * 20, 9 + 10 * 20, 9 + 11 * 20 }, Enumerable.Range(0, deleted.ReadInt32()).Select(_ => deleted.ReadInt32()).Distinct().OrderBy(i => i));
     }
 
     [Fact]
@@ -421,6 +438,11 @@ public class ServerTests : IDisposable
         NetIncomingMessage kill = FireUntil(c, ToClientPacketID.S_KILLINFO);
         Assert.Equal((1u, 1u, true), (kill.ReadUInt32(), kill.ReadUInt32(), kill.ReadBoolean()));
         Assert.NotNull(c.Wait(ToClientPacketID.S_TANKLEVEL, m => ReadUpgrade(m) is var u && u.uid == c.uid && u.level == 65));
+        lock (room)
+        {
+            // The boss body keeps its strike plate.
+            Assert.True(TankOf(c).tankbody.FixtureList[1].IsSensor);
+        }
         Assert.NotNull(c.Wait(ToClientPacketID.S_BOSSLOCATE, m => m.ReadFloat() < boss.tankbody.Position.X - 5));
     }
 

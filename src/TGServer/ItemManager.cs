@@ -296,7 +296,7 @@ namespace TGServer
                             this.ItemGridAllNetWrite(gridX + 1, gridY, itemEventData.player.peerConnection);
                             // Cell IDs are x + y * 20, matching a 20 by 20 grid.
                             writeGridID.Add(gridX + 1 + gridY * 20);
-                            deleteGridID.Add(gridX2 - 1 + gridY * 20);
+                            deleteGridID.Add(gridX2 - 1 + gridY2 * 20);
                             if (19 > gridY)
                             {
                                 this.ItemGridAllNetWrite(gridX + 1, gridY + 1, itemEventData.player.peerConnection);
@@ -577,16 +577,17 @@ namespace TGServer
             {
                 foreach (Item item in addNewItems)
                 {
-                    // Items whose cell is off the grid are skipped, so their slot keeps the
-                    // placeholder.
+                    // Items whose cell is off the grid are skipped, and their reserved slot is freed.
                     int cellX = (int)((item.position.X + (float)room.grid.mapRadius) / 20f);
                     int cellY = (int)((item.position.Y + (float)room.grid.mapRadius) / 20f);
                     if (cellX < 0 || cellX >= Grid.NUM_CELLS)
                     {
+                        this.itemArray[item.uid] = null;
                         continue;
                     }
                     if (cellY < 0 || cellY >= Grid.NUM_CELLS)
                     {
+                        this.itemArray[item.uid] = null;
                         continue;
                     }
                     item.unit = new Unit(room.grid, item.position.X, item.position.Y, room._server._mapRadius, item);

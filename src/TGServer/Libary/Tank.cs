@@ -51,6 +51,8 @@ namespace TGServer.Libary
         public float booster = 0f;
         public float radius;
         public double reloadTime;
+        // The reload time without an item: the tank's base, or what the last reload upgrade made it.
+        double upgradedReloadTime;
         public double fireDelayTime;
         public float hp;
         public float HPRegen;
@@ -158,7 +160,7 @@ namespace TGServer.Libary
             this.aiData = aiLevelData;
 
             // Seven effect slots exist. Update sets slots 0, 2, 3 and 6, and NetWrite sends and
-            // clears slots 0, 2, 6 and 5.
+            // clears them.
             itemEffect = new bool[7];
             itemeffectIdx = -1;
             lastItemIdx = -1;
@@ -458,6 +460,10 @@ namespace TGServer.Libary
         internal void SetBodyChange()
         {
             Vector2 newposition = this.tankbody.Position;
+            // Hull length, width and centre; a boss keeps these, others take them from tank data.
+            var bodyCenter = Vector2.Zero;
+            float realbodyHeight = 4.6f;
+            float realbodyWidth = 3f;
 
 
             // UserData is cleared before removal so that code mapping fixtures to Tank through
@@ -470,20 +476,20 @@ namespace TGServer.Libary
             {
                 this.tankbody = FarseerPhysics.Factories.BodyFactory.CreateRectangle(
                     this.world,
-                    4.6f, 3f,
+                    realbodyHeight, realbodyWidth,
                     1f,
                     newposition, this.curAngle,
                     BodyType.Dynamic,
                     this);
 
-                this.tankbody.Mass = 10;
                 this.tankbody.ResetMassData();
+                this.tankbody.Mass = 10;
             }
             else
             {
-                var bodyCenter = new Vector2(this.curTankData.centerZ, this.curTankData.centerX);     // +X is forward, +Y is left
-                float realbodyHeight = this.curTankData.sizeHeight;
-                float realbodyWidth = this.curTankData.sizeWidth;
+                bodyCenter = new Vector2(this.curTankData.centerZ, this.curTankData.centerX);     // +X is forward, +Y is left
+                realbodyHeight = this.curTankData.sizeHeight;
+                realbodyWidth = this.curTankData.sizeWidth;
 
                 float scaleMax = currentRoom.TANK_SIZE_MAX / 100f;
                 // Scale grows linearly with level; level 0 gives 1 and level 49 gives scaleMax.
@@ -516,6 +522,13 @@ namespace TGServer.Libary
             // Every tank body is Cat1. The AI ray cast and target search both rely on that
             // category.
             this.tankbody.CollisionCategories = Category.Cat1;
+            // The strike plate as UpgradeBody attaches it, as fixture 1 that a level-up resizes; with
+            // density 0 it leaves the mass set above.
+            bodyCenter.X += realbodyHeight * 0.5f + realbodyWidth * 0.25f;
+            Fixture fix = FixtureFactory.AttachPolygon(PolygonTools.CreateRectangle(realbodyWidth * 0.25f, realbodyHeight * 0.5f, bodyCenter, 0), 0, this.tankbody, this);
+            fix.CollisionCategories = Category.Cat10;
+            fix.CollidesWith = Category.Cat1;
+            fix.IsSensor = true;
         }
         void UpgradeBody(int level, Vector2 newposition)
         {
@@ -1023,7 +1036,7 @@ namespace TGServer.Libary
             
             HPRegen = (float)curTankData.hpRegenSpeed;
 
-            reloadTime = curTankData.reloadSpeed;
+            reloadTime = upgradedReloadTime = curTankData.reloadSpeed;
             fireDelayTime = curTankData.firedelay;
 
             // Current HP is capped to the new tank's base HP, truncated to int, so switching to a
@@ -1395,12 +1408,12 @@ namespace TGServer.Libary
 
                 int dashrecover = currentRoom.DASH_RECOVER;
 
-                // Base stats are reset every tick before the active item applies, so timed boosts
-                // fall off as soon as they expire.
+                // Base stats (reload with its upgrade) are reset every tick before the active item
+                // applies, so timed boosts fall off as soon as they expire.
                 speed = curTankData.moveSpeed;
                 damage = curTankData.damage;
 
-                reloadTime = curTankData.reloadSpeed;
+                reloadTime = upgradedReloadTime;
 
 
                 itemeffectIdx = -1;
@@ -1630,7 +1643,7 @@ namespace TGServer.Libary
             outmsg.Write(itemEffect[0]);
             outmsg.Write(itemEffect[2]);
             outmsg.Write(itemEffect[6]);
-            outmsg.Write(itemEffect[5]);
+            outmsg.Write(itemEffect[3]);
 
             outmsg.Write(itemeffectIdx, 8);
 
@@ -1648,7 +1661,7 @@ namespace TGServer.Libary
             itemEffect[0] = false;
             itemEffect[2] = false;
             itemEffect[6] = false;
-            itemEffect[5] = false;
+            itemEffect[3] = false;
         }
 
         public override void NetWrite_old(ref NetOutgoingMessage outmsg)
@@ -1670,7 +1683,7 @@ namespace TGServer.Libary
             outmsg.Write(itemEffect[0]);
             outmsg.Write(itemEffect[2]);
             outmsg.Write(itemEffect[6]);
-            outmsg.Write(itemEffect[5]);
+            outmsg.Write(itemEffect[3]);
             outmsg.Write(isInvincibility);
             outmsg.Write(isDash);
             outmsg.WriteUnitSingle((float)MathHelper.Clamp((float)booster / (currentRoom.DASH_TOTAL - ((curLEVEL - 1) * currentRoom.DASH_TOTAL_DOWN)), 0, 1f), 8);
@@ -1806,7 +1819,7 @@ namespace TGServer.Libary
             curUpgradLevel_RELOAD += 1;
             // Reload time is base reload reduced by the level's upgrade_reload percent. For
             // example, 20 on a 1.0 s base gives 0.8 s.
-            reloadTime = (100 - currentRoom._server.GameDataContainer.levelNewData[curLEVEL - 1].upgrade_reload) / 100f * curTankData.reloadSpeed;
+            reloadTime = upgradedReloadTime = (100 - currentRoom._server.GameDataContainer.levelNewData[curLEVEL - 1].upgrade_reload) / 100f * curTankData.reloadSpeed;
             return true;
         }
         public bool DoUpgradeHPREGEN()
@@ -1832,7 +1845,7 @@ namespace TGServer.Libary
             {
                 // The body is resized for the new level before healing to full and broadcasting
                 // the upgrade.
-                UpgradeBody(curLEVEL - 1, this.tankbody.Position);        // body change
+                UpgradeBody(curLEVEL, this.tankbody.Position);        // body change
 
                 AddHP(GetMaxHP());
 

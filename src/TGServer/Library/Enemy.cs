@@ -6,11 +6,13 @@ namespace TGServer.Library
 {
 	public class Enemy : Entity
 	{
+		private static int lastUniqueId;
+
 		public Enemy(int enemyId, Position position) : base(position)
 		{
 			EnemyId = enemyId;
-			// The id is random in [0, 90000), so two enemies can get the same value.
-			UniqueId = new Random().Next(0, 90000);
+			// Each enemy takes the next id, so no two enemies share one.
+			UniqueId = System.Threading.Interlocked.Increment(ref lastUniqueId);
 			// The movement is given this same Position object, so it updates the enemy's position
 			// in place.
 			BaseMovement = new RandomMovement(this.Position);

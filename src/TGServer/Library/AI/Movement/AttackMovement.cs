@@ -19,8 +19,7 @@ namespace TGServer.Library.AI.Movement
         {
             _players = players;
             _frequency = 1000;
-            // Assumes a target was found on the first update; with no players _targetPlayer stays
-            // null.
+            // With no players _targetPlayer stays null and the enemy does not move.
             _counter = _frequency + 1; // Needs to run the first time around.
         }
 
@@ -43,7 +42,7 @@ namespace TGServer.Library.AI.Movement
                     }
                 }
             }
-            else
+            else if (_targetPlayer != null)
             {
                 // Moves X and Y independently, so diagonal steps cover Speed on both axes.
                 if (_targetPlayer.Position.XPosition > Position.XPosition)

@@ -17,9 +17,8 @@ namespace TGServer.Library.AI.Movement
             _frequency = 200;
             _count = 0;
             _rnd = new Random();
-            // Random.Next(0, 3) excludes 3, so only the first three Direction values are ever
-            // chosen.
-            _direction = (Direction) _rnd.Next(0, 3);
+            // Random.Next(0, 4) excludes 4, so any of the four Direction values is chosen.
+            _direction = (Direction) _rnd.Next(0, 4);
             Speed = 1;
         }
 
@@ -29,7 +28,7 @@ namespace TGServer.Library.AI.Movement
 
             if (_count > _frequency)
             {
-                _direction = (Direction) _rnd.Next(0, 3);
+                _direction = (Direction) _rnd.Next(0, 4);
                 _count = 0;
             }
 
