@@ -16,7 +16,11 @@ public class EventTriggerHandle : MonoBehaviour
         private void Awake()
         {
                 // Awake must run before AddListner, since evtTrigger is only set here.
-                evtTrigger = (base.transform.gameObject.GetComponent<EventTrigger>() ?? base.transform.gameObject.AddComponent<EventTrigger>());
+                evtTrigger = base.transform.gameObject.GetComponent<EventTrigger>();
+                if (evtTrigger == null)
+                {
+                        evtTrigger = base.transform.gameObject.AddComponent<EventTrigger>();
+                }
         }
 
         /// <summary>

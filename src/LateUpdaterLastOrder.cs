@@ -62,7 +62,9 @@ public class LateUpdaterLastOrder : MonoBehaviour
 
     public static void RemoveAction(Action action)
     {
-        instace.actionListCount--;
-        instace.actionList.Remove(action);
+        if (instace.actionList.Remove(action))
+        {
+            instace.actionListCount--;
+        }
     }
 }

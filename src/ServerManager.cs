@@ -44,7 +44,7 @@ public class ServerManager
             Debug.Log(e);
         }
 
-        currentServer.Init();
+        currentServer?.Init();
     }
 
     private static void DebugLog(TGServer.Server.MyEventArgs.LogMessageEventArgs e)

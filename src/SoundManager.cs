@@ -102,10 +102,12 @@ public class SoundManager : MonoBehaviour {
 			ResourceRequest request = Resources.LoadAsync("SoundManager", typeof(GameObject));
 			yield return request;
 
-            // The null check sits before the await, so a second call made during the load could
-            // also instantiate a copy.
-            instance = Instantiate(request.asset as GameObject).GetComponent<SoundManager>();
-			instance.gameObject.name = instance.GetType().Name;
+			// Checked again after the load, since Instance may have made one meanwhile.
+			if (instance == null)
+			{
+				instance = Instantiate(request.asset as GameObject).GetComponent<SoundManager>();
+				instance.gameObject.name = instance.GetType().Name;
+			}
 
 			yield return 0;
 		}

@@ -221,6 +221,7 @@ public class TankClient3 : MonoBehaviour {
 		if (Client != null) {
 			Client.Disconnect(string.Empty);
 		}
+		UIPopupDlg.OnPopupClosed -= UIPopupDlg_OnPopupClosed;
 		instance = null;
 	}
 
@@ -1708,7 +1709,7 @@ public class TankClient3 : MonoBehaviour {
 			}
 			else {
 				LeanTween.delayedCall(4f, () => {
-					Client.Disconnect("DEAD");
+					Client?.Disconnect("DEAD");
 				});
 			}
 		} else if (msgtype == (byte)ToClientPacketID.S_BOSSTIME) {
@@ -1759,15 +1760,15 @@ public class TankClient3 : MonoBehaviour {
 		};
 		lastestPlayerData[tankPlayer2.NickName] = bot;
 		if (lastestPlayerDataSaveTime + 3.0f < Time.time) {
+			List<SaveDataBotPlayer> getList = lastestPlayerData.Values.ToList();
 			Task.Factory.StartNew(() => {
 				try {
 					SaveDataBotPlayerList saveList = new SaveDataBotPlayerList();
-					List<SaveDataBotPlayer> getList = lastestPlayerData.Values.ToList();
 					if (getList.Count > 300) {
-						getList.Sort((p1, p2) => p1.updatetime.CompareTo(p2.updatetime));
+						getList.Sort((p1, p2) => p2.updatetime.CompareTo(p1.updatetime));
 						getList.RemoveRange(300, getList.Count - 300);
 					}
-					saveList.total = lastestPlayerData.Count;
+					saveList.total = getList.Count;
 					saveList.botPlayerList = getList;
 
 					BinaryFormatter fm = new BinaryFormatter();

@@ -4,8 +4,7 @@ using UnityEngine.AI;
 using System.Collections.Generic;
 
 /// <summary>
-/// Every instance registers itself in the static list on Awake and is never removed, so destroyed
-/// tanks stay in the list.
+/// Every instance registers itself in the static list on Awake and leaves it on OnDestroy.
 /// </summary>
 public class TankControl : MonoBehaviour, ControlFunction {
 
@@ -19,6 +18,10 @@ public class TankControl : MonoBehaviour, ControlFunction {
 		SetSelected(false);
 		listTankControls.Add(this);
     }
+
+	void OnDestroy () {
+		listTankControls.Remove(this);
+	}
 
 	/// <summary>
 	/// Selecting one tank deselects all others, so at most one selection sprite is shown.

@@ -19,7 +19,7 @@ public class TankItem : MonoBehaviour {
         gridid = incmsg.ReadUInt32();
         itemType = (TGDataCommon.ItemType)incmsg.ReadByte();
         newPos.x = incmsg.ReadFloat ();
-        newPos.y = incmsg.ReadFloat ();
+        newPos.z = incmsg.ReadFloat ();
         // Value is read as 11 bits, so it ranges 0 to 2047.
         value = incmsg.ReadUInt32 (11);
 

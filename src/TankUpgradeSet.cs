@@ -79,7 +79,7 @@ public class TankUpgradeSet : MonoBehaviour
                 var colors = new Color[vertexCount];
                 for (int vi = 0; vi < vertexCount; ++vi)
                 {
-                    var wp = allMeshFilterTransform[i].localToWorldMatrix * mesh.vertices[vi];
+                    var wp = allMeshFilterTransform[i].localToWorldMatrix.MultiplyPoint3x4(mesh.vertices[vi]);
                     // ec falls by 4 per unit of distance from the front, and Color.Lerp clamps it
                     // to 0..1. This gives a tint band half a unit wide. For example, x +
                     // effectFactor = 0.1 gives ec 0.6, and values of 0.25 or more leave the vertex
@@ -593,21 +593,21 @@ public class TankUpgradeSet : MonoBehaviour
         do
         {
             float tValue = tAnimCuv.Evaluate(f);
-            float sValue = sAnimCuv.Evaluate(f);
+            // The scale factor is floored at 0.0001, so a part never gets zero scale. This also
+            // keeps the divide below away from zero.
+            float sValue = Mathf.Max(0.0001f, sAnimCuv.Evaluate(f));
             for (int i = 0; i < repeatCount; i++)
             {
                 UpgradeSetAnimTransData[i].modelsTrans.localPosition = UpgradeSetAnimTransData[i].modelsLocalPos + (UpgradeSetAnimTransData[i].posMultiplyMask * tValue);
      
-                // The scale factor is floored at 0.0001, so a part never gets zero scale. This
-                // also keeps the divide below away from zero.
-                var sc = UpgradeSetAnimTransData[i].modelsLocalScale * Mathf.Max(0.0001f,sValue);
+                var sc = UpgradeSetAnimTransData[i].modelsLocalScale * sValue;
                 // The hold mask picks, per axis, how much of the animated scale is cancelled. With
                 // mask 0 the divisor is 1 and the scale stays animated. With mask 1 the scale is
-                // divided by itself and stays at 1 on that axis. For example, sc.x 0.5 with mask 1
-                // gives 1.0, and with mask 0 it gives 0.5.
-                sc.x = sc.x / Mathf.Lerp(1.0f, sc.x, UpgradeSetAnimTransData[i].scaleHoldMask.x);
-                sc.y = sc.y / Mathf.Lerp(1.0f, sc.y, UpgradeSetAnimTransData[i].scaleHoldMask.y);
-                sc.z = sc.z / Mathf.Lerp(1.0f, sc.z, UpgradeSetAnimTransData[i].scaleHoldMask.z);
+                // divided by the curve value and stays at the rest scale on that axis. For example,
+                // rest 2 and curve 0.5 give 2.0 with mask 1, and 1.0 with mask 0.
+                sc.x = sc.x / Mathf.Lerp(1.0f, sValue, UpgradeSetAnimTransData[i].scaleHoldMask.x);
+                sc.y = sc.y / Mathf.Lerp(1.0f, sValue, UpgradeSetAnimTransData[i].scaleHoldMask.y);
+                sc.z = sc.z / Mathf.Lerp(1.0f, sValue, UpgradeSetAnimTransData[i].scaleHoldMask.z);
                 UpgradeSetAnimTransData[i].modelsTrans.localScale = sc;
 
                 

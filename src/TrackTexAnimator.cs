@@ -19,7 +19,7 @@ public class TrackTexAnimator : MonoBehaviour
                                 // Repeat(t*10, 2) lies in [0, 2) and Floor makes it 0 or 1.
                                 colors[i].a = Mathf.Floor(Mathf.Repeat(Time.time * 10f, 2f));
                         }
-                        colors.CopyTo(mf.mesh.colors, 0);
+                        mf.mesh.colors = colors;
                         yield return 0;
                 }
         }

@@ -23,6 +23,8 @@ public class UGUIUVAnimation : MonoBehaviour
 
         private Vector4 UVPlayInfo;
 
+        private Material UVAnimationMatCopy;
+
         private void Start()
         {
                 // Distinct u and v values, sorted so the ends give the sprite's rect in the atlas,
@@ -39,7 +41,7 @@ public class UGUIUVAnimation : MonoBehaviour
                 List<float> list2 = new List<float>(hashSet2);
                 list.Sort();
                 list2.Sort();
-                ((Graphic)ImageInst).material = new Material(UVAnimationMat);
+                ((Graphic)ImageInst).material = UVAnimationMatCopy = new Material(UVAnimationMat);
                 UVRectInfo.x = list[0];
                 UVRectInfo.y = list2[0];
                 UVRectInfo.z = list[list.Count - 1] - list[0];
@@ -47,6 +49,12 @@ public class UGUIUVAnimation : MonoBehaviour
                 ((Graphic)ImageInst).material.SetVector("_UVRectInfo", UVRectInfo);
                 updateMaterialPropeties();
                 ((Graphic)ImageInst).SetMaterialDirty();
+        }
+
+        private void OnDestroy()
+        {
+                // The per-Image copy made in Start.
+                Destroy(UVAnimationMatCopy);
         }
 
         private void LateUpdate()

@@ -1,5 +1,6 @@
 using System.Collections;
 using System.Collections.Generic;
+using System.Linq;
 using TMPro;
 using UnityEngine;
 using UnityEngine.UI;
@@ -11,8 +12,7 @@ using UnityEngine.UI;
 public class UICommonNotification : UIPopupDlg
 {
         /// <summary>
-        /// Open notifications, oldest first. Closing dequeues the head, so entries in a queue must
-        /// close in the order they opened.
+        /// Open notifications, oldest first. Closing removes the entry that closes.
         /// </summary>
         public static Queue<UICommonNotification> AllNotify = new Queue<UICommonNotification>();
 
@@ -208,12 +208,12 @@ public class UICommonNotification : UIPopupDlg
         {
                 if (isSmall)
                 {
-                        AllNotifySmall.Dequeue();
+                        AllNotifySmall = new Queue<UICommonNotification>(AllNotifySmall.Where(n => n != this));
                         TankClient3.instance.CommonNotificationSmallPool.FastDespawn(base.gameObject, 0f);
                 }
                 else
                 {
-                        AllNotify.Dequeue();
+                        AllNotify = new Queue<UICommonNotification>(AllNotify.Where(n => n != this));
                         TankClient3.instance.CommonNotificationPool.FastDespawn(base.gameObject, 0f);
                 }
         }

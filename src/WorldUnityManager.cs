@@ -35,12 +35,12 @@ public class WorldUnityManager : MonoBehaviour {
     }
 
     /// <summary>
-    /// Each tank's GameObject active state is set to isPause as given.
+    /// Each tank's GameObject is deactivated while paused and active again on resume.
     /// </summary>
     public void WorldPause (bool isPause) {
         foreach (SimTank tank in bodyList)
         {
-            tank.tank.SetActive(isPause);
+            tank.tank.SetActive(!isPause);
         }
 	}
 

@@ -263,6 +263,10 @@ public class InGameTests : IDisposable
         string text = UICommonNotification.AllNotifySmall.Peek().LocText.ThisText.text;
         Assert.False(string.IsNullOrEmpty(text));
         Assert.Contains(Game.GameDataContainer.itemData, i => LeanLocalization.GetTranslationText(i.languageId) == text);
+        // A newer notice that closes first leaves the older one queued.
+        Game.ShowNotifyMessageSmall("short", Color.white, 0f, NotificationType.KEYISTEXT);
+        s.Until(() => UICommonNotification.AllNotifySmall.Count == 1, 3, "the short notice closed");
+        Assert.Equal(text, UICommonNotification.AllNotifySmall.Peek().LocText.ThisText.text);
 
         lock (Room)
         {

@@ -1,9 +1,13 @@
 using System;
+using System.IO;
+using System.Linq;
 using System.Net;
 using System.Net.Sockets;
+using System.Runtime.Serialization.Formatters.Binary;
 using System.Text;
 using System.Threading;
 using System.Threading.Tasks;
+using TGServer.Libary;
 using TGServer.Server;
 using UnityEngine;
 using Xunit;
@@ -38,7 +42,12 @@ public class OnlineTests : IDisposable
 	{
 		MasterServer.Start(MASTER_PORT, GAME_PORT);
 		masterRunning = true;
-		s = new ClientScene();
+		// 301 players seen long ago: the next save keeps the newest 300 and a restart loads them.
+		s = new ClientScene(() => {
+			using (FileStream file = new FileStream(EngineHost.DataPath + "/ld", FileMode.Create)) {
+				new BinaryFormatter().Serialize(file, new SaveDataBotPlayerList { total = 301, botPlayerList = Enumerable.Range(0, 301).Select(i => new SaveDataBotPlayer { nickname = "old" + i, updatetime = new DateTime(2000, 1, 1) }).ToList() });
+			}
+		});
 		TankClient3 tc = s.Game;
 		s.Until(() => MasterServerManager.Instance.lastBestServer != null, 5, "the server list");
 		Assert.Equal(GAME_PORT, MasterServerManager.Instance.lastBestServer.hostInfo[0].Port);
@@ -55,6 +64,8 @@ public class OnlineTests : IDisposable
 		s.Step();
 		EngineHost.ReleaseKey(KeyCode.Space);
 		s.Until(() => tc.myTank.curAmmo < ammo, 3, "the shot");
+
+		s.Until(() => TankClient3.LoadSnapData() is var saved && saved.Count == 300 && saved.Keys.Any(n => !n.StartsWith("old")), 10, "the saved players");
 	}
 
 	[Theory]
