@@ -577,17 +577,17 @@ namespace TGServer
             {
                 foreach (Item item in addNewItems)
                 {
-                    // Items whose cell is off the grid are skipped, and their reserved slot is freed.
+                    // The reserved slot is freed first; items whose cell is off the grid are
+                    // skipped and leave it free.
+                    this.itemArray[item.uid] = null;
                     int cellX = (int)((item.position.X + (float)room.grid.mapRadius) / 20f);
                     int cellY = (int)((item.position.Y + (float)room.grid.mapRadius) / 20f);
                     if (cellX < 0 || cellX >= Grid.NUM_CELLS)
                     {
-                        this.itemArray[item.uid] = null;
                         continue;
                     }
                     if (cellY < 0 || cellY >= Grid.NUM_CELLS)
                     {
-                        this.itemArray[item.uid] = null;
                         continue;
                     }
                     item.unit = new Unit(room.grid, item.position.X, item.position.Y, room._server._mapRadius, item);
