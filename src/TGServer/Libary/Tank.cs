@@ -339,15 +339,15 @@ namespace TGServer.Libary
                                 {
                                     if (fixtureBuffer[i].CollisionCategories == Category.Cat1)
                                     {
-                                        Tank t2 = fixtureBuffer[i].Body.UserData as Tank;
-                                        if(t2 != null)
+                                        Tank otherTank = fixtureBuffer[i].Body.UserData as Tank;
+                                        if(otherTank != null)
                                         {
                                             // The first eligible tank in query order is taken, not
                                             // the nearest one. Dead, destroyed, invincible and
                                             // self tanks are skipped.
-                                            if ((t2.isDead == false) && (t2.uid != this.uid) && (t2.willbedestroy == false) && (t2.isInvincibility == false))
+                                            if ((otherTank.isDead == false) && (otherTank.uid != this.uid) && (otherTank.willbedestroy == false) && (otherTank.isInvincibility == false))
                                             {
-                                                AITargetTank = t2;
+                                                AITargetTank = otherTank;
                                                 break;
                                             }
                                         }
@@ -402,8 +402,7 @@ namespace TGServer.Libary
                         // and pauses decisions for 0.5 s.
                         if (aiData.t_ignore / 100f >= TGServer.Library.Utils.GeneralFunctions.GetRandomFloat())
                         {
-                            var randomlookDir = TGServer.Library.Utils.GeneralFunctions.GetRandomFloat() * MathHelper.TwoPi;
-                            curTargetAngle = randomlookDir;
+                            curTargetAngle = TGServer.Library.Utils.GeneralFunctions.GetRandomFloat() * MathHelper.TwoPi;
                             lastMoveCommandTime = currentRoom.Now;
                             AICoolTime = currentRoom.Now + 0.5f;
                             return FluentBehaviourTree.BehaviourTreeStatus.Failure;
@@ -496,7 +495,7 @@ namespace TGServer.Libary
                 // With TANK_SIZE_MAX 200, scaleMax is 2, so level 1 is about 1.02 and level 49 is
                 // 2.0. Keep this formula identical to the one in UpgradeBody, or the body size
                 // will jump when one path replaces the other.
-                lastScale = (float)curLEVEL / 49f * (scaleMax - 1) + 1;
+                lastScale = curLEVEL / 49f * (scaleMax - 1) + 1;
                 realbodyHeight *= lastScale;
                 realbodyWidth *= lastScale;
 
@@ -541,7 +540,7 @@ namespace TGServer.Libary
             // Same level-to-scale rule as SetBodyChange. For example, TANK_SIZE_MAX 150 and level
             // 25 give 25/49*0.5+1, about 1.26. lastScale is stored because firing and item pickup
             // reuse it.
-            lastScale = (float)level / 49f * (scaleMax - 1) + 1;
+            lastScale = level / 49f * (scaleMax - 1) + 1;
 
             realbodyHeight *= lastScale;
             realbodyWidth *= lastScale;
@@ -551,25 +550,25 @@ namespace TGServer.Libary
             {
                 // This branch only runs when tankbody is null, so the new Body path is always
                 // taken here.
-                Body ret = tankbody == null
+                Body newBody = tankbody == null
                   ? new Body(world, newposition, curAngle, BodyType.Dynamic, this)
                   : tankbody.Clone(this.world);
 
 
-                ret.Position = newposition;
+                newBody.Position = newposition;
 
                 Vertices vertices = PolygonTools.CreateRectangle(realbodyHeight * 0.5f, realbodyWidth * 0.5f, bodyCenter, 0);
                 // Fixture 0 is the hull. The else branch below edits FixtureList[0] and [1] by
                 // index, so this attach order must stay.
-                FixtureFactory.AttachPolygon(vertices, 1, ret);
+                FixtureFactory.AttachPolygon(vertices, 1, newBody);
 
                 // The strike plate sits in front of the hull: half a hull length plus a quarter
                 // width forward. For example, height 2 and width 1.1 move it 1.275 forward.
                 bodyCenter.X += realbodyHeight * 0.5f + realbodyWidth * 0.25f;                                                // 타격판의 cetner도 변경한다.
 
-                Vertices turretFix = PolygonTools.CreateRectangle(realbodyWidth * 0.25f, realbodyHeight * 0.5f, bodyCenter, 0);     // 타격판을 만들고
+                Vertices plateVertices = PolygonTools.CreateRectangle(realbodyWidth * 0.25f, realbodyHeight * 0.5f, bodyCenter, 0);     // 타격판을 만들고
 
-                Fixture fix = FixtureFactory.AttachPolygon(turretFix, 1, ret, this);
+                Fixture fix = FixtureFactory.AttachPolygon(plateVertices, 1, newBody, this);
 
                 //--------------------------------
                 // assign to original body
@@ -577,7 +576,7 @@ namespace TGServer.Libary
                 {
                     this.world.RemoveBody(this.tankbody);
                 }
-                this.tankbody = ret;
+                this.tankbody = newBody;
                 this.tankbody.ResetMassData();
                 this.tankbody.LocalCenter = Vector2.Zero;
                 this.tankbody.LinearDamping = 6f;
@@ -602,16 +601,16 @@ namespace TGServer.Libary
 
 
 
-                Vertices turretFix = PolygonTools.CreateRectangle(realbodyWidth * 0.25f, realbodyHeight * 0.5f, bodyCenter, 0);     // 타격판을 만들고
+                Vertices plateVertices = PolygonTools.CreateRectangle(realbodyWidth * 0.25f, realbodyHeight * 0.5f, bodyCenter, 0);     // 타격판을 만들고
 
 
                 //--------------------------------
                 // assign to original body
-                PolygonShape tempbody = tankbody.FixtureList[0].Shape as PolygonShape;
-                tempbody.Vertices = vertices;
+                PolygonShape hullShape = tankbody.FixtureList[0].Shape as PolygonShape;
+                hullShape.Vertices = vertices;
 
-                PolygonShape tempAttack = tankbody.FixtureList[1].Shape as PolygonShape;
-                tempAttack.Vertices = turretFix;
+                PolygonShape plateShape = tankbody.FixtureList[1].Shape as PolygonShape;
+                plateShape.Vertices = plateVertices;
 
                 // Mass data is recomputed from the new shapes and then overridden to 1, so tank
                 // mass does not grow with size.
@@ -648,8 +647,7 @@ namespace TGServer.Libary
                     // Atan2(x,-y) minus 1.5*Pi equals the standard angle of the vector plus Pi,
                     // which is the opposite direction. Here the vector is the tank's own position,
                     // so the bot heads toward the map centre.
-                    var randomlookDir = (float)System.Math.Atan2(tankbody.Position.X, -tankbody.Position.Y) - MathHelper.Pi * 1.5f;
-                    curTargetAngle = randomlookDir;
+                    curTargetAngle = (float)System.Math.Atan2(tankbody.Position.X, -tankbody.Position.Y) - MathHelper.Pi * 1.5f;
                     lastMoveCommandTime = currentRoom.Now;
                     AICoolTime = currentRoom.Now + 0.5f;
                     aiState = AISTATE.NORMAL;
@@ -702,8 +700,7 @@ namespace TGServer.Libary
                         var subv = AITargetTank.tankbody.Position - tankbody.Position;
                         // The same reversed-angle formula is applied to (target - self), so the
                         // bot turns directly away from the target to flee.
-                        var randomlookDir = (float)System.Math.Atan2(subv.X, -subv.Y) - MathHelper.Pi * 1.5f;
-                        curTargetAngle = randomlookDir;
+                        curTargetAngle = (float)System.Math.Atan2(subv.X, -subv.Y) - MathHelper.Pi * 1.5f;
                         lastMoveCommandTime = currentRoom.Now;
                         AICoolTime = currentRoom.Now + 1;
                         AITargetTank = null;
@@ -804,8 +801,7 @@ namespace TGServer.Libary
                         var subv = AILastHitPlayer.tankbody.Position - tankbody.Position;
                         // The reversed-angle formula on (attacker - self) turns the bot away from
                         // the tank that last hit it.
-                        var randomlookDir = (float)System.Math.Atan2(subv.X, -subv.Y) - MathHelper.Pi * 1.5f;
-                        curTargetAngle = randomlookDir;
+                        curTargetAngle = (float)System.Math.Atan2(subv.X, -subv.Y) - MathHelper.Pi * 1.5f;
                         lastMoveCommandTime = currentRoom.Now;
                         AILastHitPlayer = null;
                         aiState = AISTATE.NORMAL;
@@ -874,8 +870,7 @@ namespace TGServer.Libary
                             var subv = AITargetTank.tankbody.Position - tankbody.Position;
                             // The bot only turns away when it was fighting back after being hit.
                             // Otherwise it drops the target and keeps its heading.
-                            var randomlookDir = (float)System.Math.Atan2(subv.X, -subv.Y) - MathHelper.Pi * 1.5f;
-                            curTargetAngle = randomlookDir;
+                            curTargetAngle = (float)System.Math.Atan2(subv.X, -subv.Y) - MathHelper.Pi * 1.5f;
                             lastMoveCommandTime = currentRoom.Now;
                         }
 
@@ -897,8 +892,7 @@ namespace TGServer.Libary
 
 
                     var dirVal = AITargetTank.tankbody.Position - tankbody.Position;
-                    var randomattack7 = (float)MathUtils.VectorAngle(Vector2.UnitX, dirVal);
-                    curTargetAngle = randomattack7;
+                    curTargetAngle = (float)MathUtils.VectorAngle(Vector2.UnitX, dirVal);
                     lastMoveCommandTime = currentRoom.Now;
                     if(AIBoostCoolTime < 0)
                     {
@@ -1001,9 +995,9 @@ namespace TGServer.Libary
                     var subv = tankbody.Position - AITargetItem.position;
                     // subv is (self - item), and the reversed-angle formula flips it again, so the
                     // bot faces the item.
-                    var randomlookDir = (float)System.Math.Atan2(subv.X, -subv.Y) - MathHelper.Pi * 1.5f;
+                    var lookAngle = (float)System.Math.Atan2(subv.X, -subv.Y) - MathHelper.Pi * 1.5f;
                     AICoolTime = currentRoom.Now + 0.1;
-                    curTargetAngle = randomlookDir;
+                    curTargetAngle = lookAngle;
                     lastMoveCommandTime = currentRoom.Now;
                     return FluentBehaviourTree.BehaviourTreeStatus.Success;
                 }
@@ -1216,12 +1210,12 @@ namespace TGServer.Libary
             if (isBot == true)
             {
                 // While an AI boost is running, turning slows in proportion to the boost time
-                // left. A 5 s boost gives aiv 0.5, so the bot steers at half rate. At 0 s it
+                // left. A 5 s boost gives turnRateScale 0.5, so the bot steers at half rate. At 0 s it
                 // steers at full rate.
-                var aiv = 1 - (AIBoostTime / 10);
+                var turnRateScale = 1 - (AIBoostTime / 10);
                 // Bots turn gradually at AIFingerSpeed radians-fraction per second. Players snap
                 // straight to the requested angle in the else branch.
-                curAngle = AngleLerp(curAngle, curTargetAngle, dt * AIFingerSpeed * (float)aiv);
+                curAngle = AngleLerp(curAngle, curTargetAngle, dt * AIFingerSpeed * (float)turnRateScale);
                 curTurretAngle = curAngle;
             }
             else
@@ -1298,7 +1292,7 @@ namespace TGServer.Libary
                 {
                     // Bullet hit size grows from 1x at level 1 to 3x at level 50. For example,
                     // level 25 gives 24/49*2+1, about 1.98.
-                    float hitRadiusScale = ((float)curLEVEL - 1) / 49f * 2 + 1;
+                    float hitRadiusScale = (curLEVEL - 1) / 49f * 2 + 1;
 
                     // Bullet count rises by one every 10 levels: 1 below 10, 2 from 10 to 19, up
                     // to 5 from 40 on. The spread vector's Y grows by 0.4 each tier.
@@ -1394,7 +1388,7 @@ namespace TGServer.Libary
                         NetOutgoingMessage message = room._server.NetServer.CreateMessage();
                         message.Write((byte)NetMessageType.SC_PickupItem);
                         // The item index is sent in 8 bits, so indices must stay below 256.
-                        message.Write((int)lastItemIdx, 8);
+                        message.Write(lastItemIdx, 8);
 
                         room._server.NetServer.SendMessage(message, this.peerConnection,
          NetDeliveryMethod.ReliableOrdered, 20);
@@ -1624,16 +1618,16 @@ namespace TGServer.Libary
         public override void NetWrite(ref NetOutgoingMessage outmsg)
         {
             // uid is sent in 9 bits, so uids must stay below 512.
-            outmsg.Write(uid, 9);                // ClientID
-            outmsg.Write((int)this.tankDataIdx, 8);
-            outmsg.Write((int)this.skinIdx, 8);
+            outmsg.Write(uid, TGServerCommon.MathUtils.MAX_UID_BIT);                // ClientID
+            outmsg.Write(this.tankDataIdx, 8);
+            outmsg.Write(this.skinIdx, 8);
             // Angles are sent as degrees/180 in [-1,1] using 8 bits, which gives about 1.4 degrees
             // of precision.
-            outmsg.WriteSignedSingle(MathHelper.ToDegrees(MathHelper.WrapAngle(curAngle)) / 180f, 8);
+            outmsg.WriteSignedSingle(MathHelper.ToDegrees(MathHelper.WrapAngle(curAngle)) / 180f, TGServerCommon.MathUtils.ANGLE_BIT);
             outmsg.WriteSignedSingle(
                 MathHelper.ToDegrees(MathHelper.WrapAngle(curTurretAngle)) / 180f,
-                8);
-            outmsg.WriteSignedSingle(MathHelper.ToDegrees(MathHelper.WrapAngle(curTargetAngle)) / 180f, 8);
+                TGServerCommon.MathUtils.ANGLE_BIT);
+            outmsg.WriteSignedSingle(MathHelper.ToDegrees(MathHelper.WrapAngle(curTargetAngle)) / 180f, TGServerCommon.MathUtils.ANGLE_BIT);
             outmsg.Write(tankbody.Position.X);
             outmsg.Write(tankbody.Position.Y);
             outmsg.WriteUnitSingle(GetHpMaxRatio(), 8);
@@ -1650,7 +1644,7 @@ namespace TGServer.Libary
             outmsg.Write(isInvincibility);
             outmsg.Write(isDash);
             // Booster is sent as a 0 to 1 fraction of the level's capacity.
-            outmsg.WriteUnitSingle((float)MathHelper.Clamp((float)booster / (currentRoom.DASH_TOTAL - ((curLEVEL - 1) * currentRoom.DASH_TOTAL_DOWN)), 0, 1f), 8);
+            outmsg.WriteUnitSingle(MathHelper.Clamp(booster / (currentRoom.DASH_TOTAL - ((curLEVEL - 1) * currentRoom.DASH_TOTAL_DOWN)), 0, 1f), 8);
 
             outmsg.Write(curLEVEL, 8);
             outmsg.Write((UInt32)flagidx, 8);
@@ -1666,14 +1660,14 @@ namespace TGServer.Libary
 
         public override void NetWrite_old(ref NetOutgoingMessage outmsg)
         {
-            outmsg.Write(uid, 9);                // ClientID
-            outmsg.Write((int)this.tankDataIdx, 8);
-            outmsg.Write((int)this.skinIdx, 8);
-            outmsg.WriteSignedSingle(MathHelper.ToDegrees(MathHelper.WrapAngle(curAngle)) / 180f, 8);
+            outmsg.Write(uid, TGServerCommon.MathUtils.MAX_UID_BIT);                // ClientID
+            outmsg.Write(this.tankDataIdx, 8);
+            outmsg.Write(this.skinIdx, 8);
+            outmsg.WriteSignedSingle(MathHelper.ToDegrees(MathHelper.WrapAngle(curAngle)) / 180f, TGServerCommon.MathUtils.ANGLE_BIT);
             outmsg.WriteSignedSingle(
                 MathHelper.ToDegrees(MathHelper.WrapAngle(curTurretAngle)) / 180f,
-                8);
-            outmsg.WriteSignedSingle(MathHelper.ToDegrees(MathHelper.WrapAngle(curTargetAngle)) / 180f, 8);
+                TGServerCommon.MathUtils.ANGLE_BIT);
+            outmsg.WriteSignedSingle(MathHelper.ToDegrees(MathHelper.WrapAngle(curTargetAngle)) / 180f, TGServerCommon.MathUtils.ANGLE_BIT);
             outmsg.Write(tankbody.Position.X);
             outmsg.Write(tankbody.Position.Y);
             outmsg.WriteUnitSingle(GetHpMaxRatio(), 8);
@@ -1686,7 +1680,7 @@ namespace TGServer.Libary
             outmsg.Write(itemEffect[3]);
             outmsg.Write(isInvincibility);
             outmsg.Write(isDash);
-            outmsg.WriteUnitSingle((float)MathHelper.Clamp((float)booster / (currentRoom.DASH_TOTAL - ((curLEVEL - 1) * currentRoom.DASH_TOTAL_DOWN)), 0, 1f), 8);
+            outmsg.WriteUnitSingle(MathHelper.Clamp(booster / (currentRoom.DASH_TOTAL - ((curLEVEL - 1) * currentRoom.DASH_TOTAL_DOWN)), 0, 1f), 8);
 
             outmsg.Write(curLEVEL, 8);
             // Flag indices above 118 are sent as 0.
@@ -1884,7 +1878,7 @@ namespace TGServer.Libary
 
         public float GetHpMaxRatio()
         {
-            return (float)MathHelper.Clamp((float)hp / (float)GetMaxHP(), 0f, 1f);
+            return MathHelper.Clamp(hp / GetMaxHP(), 0f, 1f);
         }
 
         public float GetMaxHP()
@@ -1892,8 +1886,7 @@ namespace TGServer.Libary
             TGDataCommon.LevelData2 levelData = currentRoom._server.GameDataContainer.levelNewData[curLEVEL - 1];
 
             // Max HP is the tank base HP plus the flat bonus for the current level.
-            var newHP = curTankData.hp + levelData.upgrade_hp;
-            return newHP;
+            return curTankData.hp + levelData.upgrade_hp;
         }
 
         public void GetFullRepair()
@@ -1906,8 +1899,7 @@ namespace TGServer.Libary
             // The amount added is the larger of the repair percent of max and current HP, then
             // capped at max.
             var hpam = GetMaxHP() * (percentage / 100f);
-            float hpmax = (float)MathHelper.Max(hpam, hp);
-            AddHP(hpmax);
+            AddHP(MathHelper.Max(hpam, hp));
         }
 
         public float GetExpNextRatio()
@@ -1915,13 +1907,13 @@ namespace TGServer.Libary
             var length = currentRoom._server.GameDataContainer.levelNewData.Length - 1;
             // The fraction is measured against the next level's needEXP. Near the end of the table
             // it uses the second-to-last entry, and it is clamped to 0 to 1.
-            var fraction = curLEVEL < length ? (float)curEXP / (float)currentRoom._server.GameDataContainer.levelNewData[curLEVEL].needEXP : (float)curEXP / (float)currentRoom._server.GameDataContainer.levelNewData[length - 1].needEXP;
-            return (float)MathHelper.Clamp(fraction, 0, 1f);
+            var fraction = curLEVEL < length ? (float)curEXP / currentRoom._server.GameDataContainer.levelNewData[curLEVEL].needEXP : (float)curEXP / currentRoom._server.GameDataContainer.levelNewData[length - 1].needEXP;
+            return MathHelper.Clamp(fraction, 0, 1f);
         }
 
         public int CheckLevelUP()
         {
-            int rl = 0;
+            int levelUpCount = 0;
 
             int maxLevel = currentRoom._server.GameDataContainer.levelNewData.Length;
 
@@ -1936,40 +1928,40 @@ namespace TGServer.Libary
                 {
                     curEXP = changedExp;
                     curLEVEL++;
-                    rl++;
+                    levelUpCount++;
 
                     TGDataCommon.LevelData2 levelData = currentRoom._server.GameDataContainer.levelNewData[curLEVEL - 1];
 
                     // Each level grants the upgrades whose bits are set in its mask: 1 HP, 2 DMG,
                     // 4 reload, 8 regen.
-                    int flag = levelData.upgrade_mask;
+                    int upgradeMask = levelData.upgrade_mask;
                     //upgrade_mask : 1 : hp / 2 : dmg / 4 : rel / 8 : hpregen
 
 
-                    if ((flag & ((int)LevelupState.LevelUP_HP)) != 0)          // HP Start
+                    if ((upgradeMask & ((int)LevelupState.LevelUP_HP)) != 0)          // HP Start
                     {
                         DoUpgradeHP();
                     }
-                    if ((flag & ((int)LevelupState.LevelUP_DMG)) != 0)
+                    if ((upgradeMask & ((int)LevelupState.LevelUP_DMG)) != 0)
                     {
                         DoUpgradeDMG();
                     }
-                    if ((flag & ((int)LevelupState.LevelUP_RELOAD)) != 0)
+                    if ((upgradeMask & ((int)LevelupState.LevelUP_RELOAD)) != 0)
                     {
                         DoUpgradeRELOAD();
                     }
-                    if ((flag & ((int)LevelupState.LevelUP_HPREGEN)) != 0)
+                    if ((upgradeMask & ((int)LevelupState.LevelUP_HPREGEN)) != 0)
                     {
                         DoUpgradeHPREGEN();
                     }
                     if (curEXP > 0)
                     {
-                        rl += CheckLevelUP();
+                        levelUpCount += CheckLevelUP();
                     }
                 }
             }
 
-            return rl;
+            return levelUpCount;
         }
         #endregion func
 
