@@ -150,7 +150,7 @@ namespace TGServer
         {
             int expPart = value / 3;
             // Scatter radius is at least 4 and grows by a quarter per level above 12.
-            float range = Math.Max(3f, (float)playerLevel / 4f) + 1f;
+            float range = Math.Max(3f, playerLevel / 4f) + 1f;
             this.DropExpDivideItem(deadPosition, expPart, 1, range);
             this.DropExpDivideItem(deadPosition, expPart, 5, range);
             // Each item here is worth 10 + playerLevel - 1, so this loop count is the third
@@ -243,8 +243,8 @@ namespace TGServer
                 // A player outside the grid gets nothing this tick and keeps their last cell.
                 if (gridX >= 0 && gridX < Grid.NUM_CELLS && gridY >= 0 && gridY < Grid.NUM_CELLS)
                 {
-                    int gridX2 = room.grid.GetGridX(itemEventData.lastGridID);
-                    int gridY2 = room.grid.GetGridY(itemEventData.lastGridID);
+                    int lastGridX = room.grid.GetGridX(itemEventData.lastGridID);
+                    int lastGridY = room.grid.GetGridY(itemEventData.lastGridID);
                     // Saved before the branches below overwrite lastGridID, so the delta pass is
                     // skipped on the first tick after a full send.
                     int lastGridID = itemEventData.lastGridID;
@@ -291,91 +291,91 @@ namespace TGServer
                     List<int> writeGridID = new List<int>();
                     if (itemEventData.lastGridID != gridID)
                     {
-                        if (gridX2 < gridX && 19 > gridX)
+                        if (lastGridX < gridX && 19 > gridX)
                         {
                             this.ItemGridAllNetWrite(gridX + 1, gridY, itemEventData.player.peerConnection);
                             // Cell IDs are x + y * 20, matching a 20 by 20 grid.
-                            writeGridID.Add(gridX + 1 + gridY * 20);
-                            deleteGridID.Add(gridX2 - 1 + gridY2 * 20);
+                            writeGridID.Add(gridX + 1 + gridY * Grid.NUM_CELLS);
+                            deleteGridID.Add(lastGridX - 1 + lastGridY * Grid.NUM_CELLS);
                             if (19 > gridY)
                             {
                                 this.ItemGridAllNetWrite(gridX + 1, gridY + 1, itemEventData.player.peerConnection);
-                                writeGridID.Add(gridX + 1 + (gridY + 1) * 20);
-                                deleteGridID.Add(gridX2 - 1 + (gridY2 + 1) * 20);
+                                writeGridID.Add(gridX + 1 + (gridY + 1) * Grid.NUM_CELLS);
+                                deleteGridID.Add(lastGridX - 1 + (lastGridY + 1) * Grid.NUM_CELLS);
                             }
                             if (0 < gridY)
                             {
                                 this.ItemGridAllNetWrite(gridX + 1, gridY - 1, itemEventData.player.peerConnection);
-                                writeGridID.Add(gridX + 1 + (gridY - 1) * 20);
-                                deleteGridID.Add(gridX2 - 1 + (gridY2 - 1) * 20);
+                                writeGridID.Add(gridX + 1 + (gridY - 1) * Grid.NUM_CELLS);
+                                deleteGridID.Add(lastGridX - 1 + (lastGridY - 1) * Grid.NUM_CELLS);
                             }
                         }
-                        if (gridY2 < gridY && 19 > gridY)
+                        if (lastGridY < gridY && 19 > gridY)
                         {
                             this.ItemGridAllNetWrite(gridX, gridY + 1, itemEventData.player.peerConnection);
-                            writeGridID.Add(gridX + (gridY + 1) * 20);
-                            deleteGridID.Add(gridX2 + (gridY2 - 1) * 20);
+                            writeGridID.Add(gridX + (gridY + 1) * Grid.NUM_CELLS);
+                            deleteGridID.Add(lastGridX + (lastGridY - 1) * Grid.NUM_CELLS);
                             if (19 > gridX)
                             {
                                 this.ItemGridAllNetWrite(gridX + 1, gridY + 1, itemEventData.player.peerConnection);
-                                writeGridID.Add(gridX + 1 + (gridY + 1) * 20);
-                                deleteGridID.Add(gridX2 + 1 + (gridY2 - 1) * 20);
+                                writeGridID.Add(gridX + 1 + (gridY + 1) * Grid.NUM_CELLS);
+                                deleteGridID.Add(lastGridX + 1 + (lastGridY - 1) * Grid.NUM_CELLS);
                             }
                             if (0 < gridX)
                             {
                                 this.ItemGridAllNetWrite(gridX - 1, gridY + 1, itemEventData.player.peerConnection);
-                                writeGridID.Add(gridX - 1 + (gridY + 1) * 20);
-                                deleteGridID.Add(gridX2 - 1 + (gridY2 - 1) * 20);
+                                writeGridID.Add(gridX - 1 + (gridY + 1) * Grid.NUM_CELLS);
+                                deleteGridID.Add(lastGridX - 1 + (lastGridY - 1) * Grid.NUM_CELLS);
                             }
                         }
-                        if (gridX2 > gridX && 0 < gridX)
+                        if (lastGridX > gridX && 0 < gridX)
                         {
                             this.ItemGridAllNetWrite(gridX - 1, gridY, itemEventData.player.peerConnection);
-                            writeGridID.Add(gridX - 1 + gridY * 20);
-                            deleteGridID.Add(gridX2 + 1 + gridY2 * 20);
+                            writeGridID.Add(gridX - 1 + gridY * Grid.NUM_CELLS);
+                            deleteGridID.Add(lastGridX + 1 + lastGridY * Grid.NUM_CELLS);
                             if (19 > gridY)
                             {
                                 this.ItemGridAllNetWrite(gridX - 1, gridY + 1, itemEventData.player.peerConnection);
-                                writeGridID.Add(gridX - 1 + (gridY + 1) * 20);
-                                deleteGridID.Add(gridX2 + 1 + (gridY2 + 1) * 20);
+                                writeGridID.Add(gridX - 1 + (gridY + 1) * Grid.NUM_CELLS);
+                                deleteGridID.Add(lastGridX + 1 + (lastGridY + 1) * Grid.NUM_CELLS);
                             }
                             if (0 < gridY)
                             {
                                 this.ItemGridAllNetWrite(gridX - 1, gridY - 1, itemEventData.player.peerConnection);
-                                writeGridID.Add(gridX - 1 + (gridY - 1) * 20);
-                                deleteGridID.Add(gridX2 + 1 + (gridY2 - 1) * 20);
+                                writeGridID.Add(gridX - 1 + (gridY - 1) * Grid.NUM_CELLS);
+                                deleteGridID.Add(lastGridX + 1 + (lastGridY - 1) * Grid.NUM_CELLS);
                             }
                         }
-                        if (gridY2 > gridY && 0 < gridY)
+                        if (lastGridY > gridY && 0 < gridY)
                         {
                             this.ItemGridAllNetWrite(gridX, gridY - 1, itemEventData.player.peerConnection);
-                            writeGridID.Add(gridX + (gridY - 1) * 20);
-                            deleteGridID.Add(gridX2 + (gridY2 + 1) * 20);
+                            writeGridID.Add(gridX + (gridY - 1) * Grid.NUM_CELLS);
+                            deleteGridID.Add(lastGridX + (lastGridY + 1) * Grid.NUM_CELLS);
                             if (19 > gridX)
                             {
                                 this.ItemGridAllNetWrite(gridX + 1, gridY - 1, itemEventData.player.peerConnection);
-                                writeGridID.Add(gridX + 1 + (gridY - 1) * 20);
-                                deleteGridID.Add(gridX2 + 1 + (gridY2 + 1) * 20);
+                                writeGridID.Add(gridX + 1 + (gridY - 1) * Grid.NUM_CELLS);
+                                deleteGridID.Add(lastGridX + 1 + (lastGridY + 1) * Grid.NUM_CELLS);
                             }
                             if (0 < gridX)
                             {
                                 this.ItemGridAllNetWrite(gridX - 1, gridY - 1, itemEventData.player.peerConnection);
-                                writeGridID.Add(gridX - 1 + (gridY - 1) * 20);
-                                deleteGridID.Add(gridX2 - 1 + (gridY2 + 1) * 20);
+                                writeGridID.Add(gridX - 1 + (gridY - 1) * Grid.NUM_CELLS);
+                                deleteGridID.Add(lastGridX - 1 + (lastGridY + 1) * Grid.NUM_CELLS);
                             }
                         }
                         // Tells the client to drop cells that left the 3x3 block.
-                        int count2 = deleteGridID.Count;
-                        if (count2 > 0)
+                        int deleteCount = deleteGridID.Count;
+                        if (deleteCount > 0)
                         {
-                            NetOutgoingMessage cb2 = room._server.NetServer.CreateMessage();
-                            cb2.Write((byte)MessageType.S2C_DELETE_GRID_ITEM);
-                            cb2.Write(count2);
-                            foreach (int temp in deleteGridID)
+                            NetOutgoingMessage deleteMessage = room._server.NetServer.CreateMessage();
+                            deleteMessage.Write((byte)MessageType.S2C_DELETE_GRID_ITEM);
+                            deleteMessage.Write(deleteCount);
+                            foreach (int id in deleteGridID)
                             {
-                                cb2.Write(temp);
+                                deleteMessage.Write(id);
                             }
-                            room._server.NetServer.SendMessage(cb2, itemEventData.player.peerConnection, NetDeliveryMethod.ReliableOrdered, 12);
+                            room._server.NetServer.SendMessage(deleteMessage, itemEventData.player.peerConnection, NetDeliveryMethod.ReliableOrdered, 12);
                         }
                         itemEventData.lastGridID = gridID;
                     }
@@ -401,7 +401,7 @@ namespace TGServer
                                     // are left out here to avoid sending them twice.
                                     if (writeGridID.FindIndex((int i) => i == item_grid_id) <= -1)
                                     {
-                                        if (item_grid_id == x + y * 20)
+                                        if (item_grid_id == x + y * Grid.NUM_CELLS)
                                         {
                                             addCount++;
                                             itemData.Write(aitem.uid);
@@ -420,7 +420,7 @@ namespace TGServer
                                     int item_grid_id = room.grid.GetGridID(ritem.position);
                                     if (writeGridID.FindIndex((int i) => i == item_grid_id) <= -1)
                                     {
-                                        if (item_grid_id == x + y * 20)
+                                        if (item_grid_id == x + y * Grid.NUM_CELLS)
                                         {
                                             removeCount++;
                                             // Packs the cell ID into the upper 16 bits and the
@@ -433,19 +433,19 @@ namespace TGServer
                         }
                         if (addCount > 0 || removeCount > 0)
                         {
-                            NetOutgoingMessage cb = room._server.NetServer.CreateMessage();
-                            cb.Write((byte)MessageType.S2C_ITEM_INFO);
-                            cb.Write(addCount);
+                            NetOutgoingMessage itemMessage = room._server.NetServer.CreateMessage();
+                            itemMessage.Write((byte)MessageType.S2C_ITEM_INFO);
+                            itemMessage.Write(addCount);
                             if (addCount > 0)
                             {
-                                cb.Write(itemData);
+                                itemMessage.Write(itemData);
                             }
-                            cb.Write(removeCount);
+                            itemMessage.Write(removeCount);
                             if (removeCount > 0)
                             {
-                                cb.Write(removeData);
+                                itemMessage.Write(removeData);
                             }
-                            room._server.NetServer.SendMessage(cb, itemEventData.player.peerConnection, NetDeliveryMethod.ReliableOrdered, 11);
+                            room._server.NetServer.SendMessage(itemMessage, itemEventData.player.peerConnection, NetDeliveryMethod.ReliableOrdered, 11);
                         }
                     }
                 }
@@ -523,13 +523,13 @@ namespace TGServer
         {
             // Tops up toward EXP_RANDOM live items, adding at most 50 per tick. Example:
             // EXP_RANDOM 256 with 128 live gives 25 attempts.
-            int count = (int)((1f - (float)this.currentItemRandomCount / (float)this.EXP_RANDOM) * 50f);
+            int count = (int)((1f - (float)this.currentItemRandomCount / this.EXP_RANDOM) * 50f);
             for (int i = 0; i < count; i++)
             {
                 // 1 - NextDouble is in (0, 1], so distance is above 0 and at most 0.9 of
                 // mapRadius.
-                double distance = (1.0 - this.rand.NextDouble()) * (double)mapRadius * 0.899999976158142;
-                double angle = this.rand.NextDouble() * 6.2831854820251465;
+                double distance = (1.0 - this.rand.NextDouble()) * mapRadius * 0.899999976158142;
+                double angle = this.rand.NextDouble() * MathHelper.TwoPi;
                 double x = Math.Sin(angle) * distance;
                 double y = Math.Cos(angle) * distance;
                 FVector2 pos = new FVector2((float)x, (float)y);
@@ -572,16 +572,15 @@ namespace TGServer
 
         public void AddItemFlush()
         {
-            int count = addNewItems.Count;
-            if (count > 0)
+            if (addNewItems.Count > 0)
             {
                 foreach (Item item in addNewItems)
                 {
                     // The reserved slot is freed first; items whose cell is off the grid are
                     // skipped and leave it free.
                     this.itemArray[item.uid] = null;
-                    int cellX = (int)((item.position.X + (float)room.grid.mapRadius) / 20f);
-                    int cellY = (int)((item.position.Y + (float)room.grid.mapRadius) / 20f);
+                    int cellX = (int)((item.position.X + room.grid.mapRadius) / Grid.CELL_SIZE);
+                    int cellY = (int)((item.position.Y + room.grid.mapRadius) / Grid.CELL_SIZE);
                     if (cellX < 0 || cellX >= Grid.NUM_CELLS)
                     {
                         continue;
@@ -600,8 +599,7 @@ namespace TGServer
 
         public void RemoveItemFlush()
         {
-            int count = removeItems.Count;
-            if (count > 0)
+            if (removeItems.Count > 0)
             {
                 foreach (Item item in removeItems)
                 {
@@ -796,7 +794,7 @@ namespace TGServer
                 {
                     itemCount++;
                     itemData.Write(foundBuffer[i].uid);
-                    itemData.Write(Convert.ToUInt32(x + y * 20));
+                    itemData.Write(Convert.ToUInt32(x + y * Grid.NUM_CELLS));
                     itemData.Write((byte)foundBuffer[i].itemType);
                     itemData.Write(foundBuffer[i].position.X);
                     itemData.Write(foundBuffer[i].position.Y);
@@ -843,8 +841,8 @@ namespace TGServer
         /// </summary>
         public static FVector2 RotateVector2(FVector2 point, float radians)
         {
-            float cos = (float)Math.Cos((double)radians);
-            float sin = (float)Math.Sin((double)radians);
+            float cos = (float)Math.Cos(radians);
+            float sin = (float)Math.Sin(radians);
             return new FVector2(point.X * cos - point.Y * sin, point.X * sin + point.Y * cos);
         }
 
