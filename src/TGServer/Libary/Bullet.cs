@@ -36,7 +36,7 @@ namespace TGServer.Libary
             tank = owner;
             currentRoom = room;
             liveTime = 0;
-            angle = (float)owner.curTurretAngle;
+            angle = owner.curTurretAngle;
 
             level = owner.curLEVEL;
 
@@ -44,7 +44,7 @@ namespace TGServer.Libary
 
             // The impulse has magnitude 3 along the turret angle; with angle 0 it pushes (3, 0).
             FVector2 direction = FVector2.UnitX * 3;
-            FMatrix dirMat = FMatrix.CreateRotationZ((float)angle);
+            FMatrix dirMat = FMatrix.CreateRotationZ(angle);
             direction = FVector2.Transform(direction, dirMat);
 
             // The offset is sideways to the barrel, so after rotation by an angle of 0 a value of
@@ -82,7 +82,7 @@ namespace TGServer.Libary
 
             FVector2 direction;
             FVector2 offset;
-            angle = (float)owner.curTurretAngle;
+            angle = owner.curTurretAngle;
             positionY = owner.curTankData.firepointY * owner.lastScale;
             bullettype = type;
             tank = owner;
@@ -92,11 +92,11 @@ namespace TGServer.Libary
             // The firepoint's Z and X are swapped into the 2D X and Y and scaled with the tank.
             offset = new FVector2(owner.curTankData.firepointZ, owner.curTankData.firepointX) * owner.lastScale;
             direction = FVector2.UnitX * 5;
-            FMatrix dirMat = FMatrix.CreateRotationZ((float)angle);
+            FMatrix dirMat = FMatrix.CreateRotationZ(angle);
             direction = FVector2.Transform(direction, dirMat);
             offset = FVector2.Transform(offset, dirMat);
 
-            body = BodyFactory.CreateRectangle(room.world, size.X, size.Y, 1f, owner.tankbody.Position + offset, (float)owner.curTurretAngle, BodyType.Dynamic, this);
+            body = BodyFactory.CreateRectangle(room.world, size.X, size.Y, 1f, owner.tankbody.Position + offset, owner.curTurretAngle, BodyType.Dynamic, this);
             body.LinearDamping = 1;
             body.CollisionCategories = Category.Cat3;
             body.OnCollision += OnCollision;
