@@ -47,7 +47,7 @@ namespace TGServer
 						lastBossNotifyTime = currentGameRoom.Now;
 
 						NetOutgoingMessage msg = currentGameRoom._server.NetServer.CreateMessage ();
-						msg.Write ((byte)23);
+						msg.Write ((byte)TGServerCommon.ToClientPacketID.S_BOSSLOCATE);
 
 						msg.Write (currentBoss.tankbody.Position.X);
 						msg.Write (currentBoss.tankbody.Position.Y);
@@ -81,7 +81,7 @@ namespace TGServer
 		public void OnBossCreate(TGServer.Libary.Tank player){
 			currentBoss = player;
 			NetOutgoingMessage msg = currentGameRoom._server.NetServer.CreateMessage ();
-			msg.Write ((byte)24);
+			msg.Write ((byte)TGServerCommon.ToClientPacketID.S_BOSSTIME);
 			currentGameRoom._server.NetServer.SendToAll (msg, null, NetDeliveryMethod.ReliableOrdered, 24);
 		}
 
@@ -97,7 +97,7 @@ namespace TGServer
 				currentBoss.SetBodyChange ();
 			} else {
 				NetOutgoingMessage msg = currentGameRoom._server.NetServer.CreateMessage ();
-				msg.Write ((byte)25);
+				msg.Write ((byte)TGServerCommon.ToClientPacketID.S_BOSSTIMEEND);
 				currentGameRoom._server.NetServer.SendToAll (msg, null, NetDeliveryMethod.ReliableOrdered, 25);
 			}
 		}
