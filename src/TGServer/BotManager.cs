@@ -26,7 +26,7 @@ namespace TGServer
 				currentRoom.GetEntityCountAll (out count_takeup, out count_notused, out count_all);
 
 				// Slots not taken up, e.g. 16 in total minus 10 taken gives 6.
-				int count_total = (int)((float)count_all - (float)count_takeup);
+				int count_total = count_all - count_takeup;
 
 				// e.g. 6 minus 2 unused gives 4 bots wanted.
 				int botadd = (count_total - count_notused);
