@@ -582,7 +582,7 @@ namespace TGServer.Server
             msg.Write(pos.Y);
             msg.Write(bullet.bullettype, 8);
             msg.Write(bullet.ownerType, 8);
-            msg.WriteSignedSingle(MathHelper.ToDegrees(MathHelper.WrapAngle(bullet.angle)) / 180f, 8);
+            msg.WriteSignedSingle(MathHelper.ToDegrees(MathHelper.WrapAngle(bullet.angle)) / 180f, MathUtils.ANGLE_BIT);
             msg.Write(bullet.level);
             _server.NetServer.SendToAll(msg, null, NetDeliveryMethod.ReliableOrdered, (int)ToClientPacketID.S_BULLET);
         }
