@@ -26,8 +26,7 @@ public class ServerManager
             return;
         }
 
-        TextAsset _json = null;
-        _json = Resources.Load<TextAsset>("map_Floor_01");
+        TextAsset _json = Resources.Load<TextAsset>("map_Floor_01");
         playcount += 1;
         // The floor map text is kept in MapJson as well as being loaded here.
         MapJson = _json.text;
