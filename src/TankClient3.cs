@@ -417,18 +417,17 @@ public class TankClient3 : MonoBehaviour {
 			yield return new WaitForSeconds(2.0f);
 		}
 
-		string strHostip;
+		string hostip;
 		if (isSingle) {
-			strHostip = "127.0.0.1";
+			hostip = "127.0.0.1";
 		} else {
-			strHostip = gsinfo.hostInfo[0].Address.ToString();
+			hostip = gsinfo.hostInfo[0].Address.ToString();
 		}
 
 
 		ILogManager logManager = new LogManager();
 		logManager.Initialize(TargetEnvironment.Test);
 
-		string hostip = strHostip;
 		int port = isSingle ? GameServer.singleServerPort : gsinfo.hostInfo[0].Port;
 
 		NetPeerConfiguration Config = new NetPeerConfiguration("BattleTank");
@@ -463,12 +462,12 @@ public class TankClient3 : MonoBehaviour {
 
 		InitReload();
 
-		BTInventoryData TankData = BTPlayerData.Intance.GetByTankUID(BTPlayerData.Intance.currentSelectedTank);
+		BTInventoryData selectedTank = BTPlayerData.Intance.GetByTankUID(BTPlayerData.Intance.currentSelectedTank);
 		for (int i = 0; i < BTMainUI.Instance.gamedata.getTankData.Length; i++) {
-			if (BTMainUI.Instance.gamedata.getTankData[i].id == TankData.tankID) {
-				TankDataTankID = TankData.tankID;
+			if (BTMainUI.Instance.gamedata.getTankData[i].id == selectedTank.tankID) {
+				TankDataTankID = selectedTank.tankID;
 				TankDataID = i;
-				TankDataStartLevel = TankData.tankLevel;
+				TankDataStartLevel = selectedTank.tankLevel;
 				break;
 			}
 		}
@@ -748,18 +747,18 @@ public class TankClient3 : MonoBehaviour {
 		isBossTime = false;
 		clientStat = ClientStat.WAITING;
 
-		List<uint> delList = GameStatePlayer.Keys.ToList();
-		foreach (uint key in delList) {
+		List<uint> playerKeys = GameStatePlayer.Keys.ToList();
+		foreach (uint key in playerKeys) {
 			DeSpawnPlayer(key);
 		}
 
-		List<uint> delList2 = ItemArray.Keys.ToList();
-		foreach (uint key in delList2) {
+		List<uint> itemKeys = ItemArray.Keys.ToList();
+		foreach (uint key in itemKeys) {
 			DeSpawnItem(key);
 		}
 
-		List<uint> delList3 = BulletArray.Keys.ToList();
-		foreach (uint key in delList3) {
+		List<uint> bulletKeys = BulletArray.Keys.ToList();
+		foreach (uint key in bulletKeys) {
 			LeanPool.Despawn(BulletArray[key].gameObject, 0);
 			BulletArray.Remove(key);
 		}
@@ -827,8 +826,7 @@ public class TankClient3 : MonoBehaviour {
 		bool isRotateCannon;
 
 
-		bool bApplyRotate = false;
-		if ((bApplyRotate = myTank.InputProc(out andDegMove, out accel, out isRotateCannon, out andDegRotate, out fire, out booster, curControllerSetting))) {
+		if (myTank.InputProc(out andDegMove, out accel, out isRotateCannon, out andDegRotate, out fire, out booster, curControllerSetting)) {
 
 			float tagAng = andDegMove + 180.0f;
 			if (tagAng > 180.0f) {
@@ -976,9 +974,9 @@ public class TankClient3 : MonoBehaviour {
 	}
 
 	public TankPlayer2 SpawnPlayer(int tankDataID) {
-		GameObject Atank = PrefabPreloader.preload_pooler["player"].FastSpawn(Vector3.zero, Quaternion.identity);
+		GameObject tankObject = PrefabPreloader.preload_pooler["player"].FastSpawn(Vector3.zero, Quaternion.identity);
 
-		TankPlayer2 t = Atank.GetComponent<TankPlayer2>();
+		TankPlayer2 t = tankObject.GetComponent<TankPlayer2>();
 		t.initViewUI(PlayerGaugeUIRoot);
 		return t;
 
@@ -1336,13 +1334,12 @@ public class TankClient3 : MonoBehaviour {
 		if (msgtype == (byte)ToClientPacketID.S_POLLING) {
 			myTankLastInputSequence = inc.ReadUInt64();
 
-			int length = 0;
-			length = inc.ReadInt32();
+			int length = inc.ReadInt32();
 			List<uint> updatedUIDList = new List<uint>();
 			for (int i = 0; i < length; i++) {
 				uint uid = inc.PeekUInt32(MathUtils.MAX_UID_BIT);
 				byte[] headerPeek = inc.PeekBytes(3);
-				int levelPeek = (int)(headerPeek[1] >> 1);
+				int tankDataPeek = headerPeek[1] >> 1;
 				updatedUIDList.Add(uid);
 				bool isMyTank = readyMyUID == uid;
 				if (GameStatePlayer.ContainsKey(uid)) {
@@ -1359,13 +1356,13 @@ public class TankClient3 : MonoBehaviour {
 					}
 
 				} else {
-					GameStatePlayer[uid] = SpawnPlayer(levelPeek);
+					GameStatePlayer[uid] = SpawnPlayer(tankDataPeek);
 					GameStatePlayer[uid].SetMyTank(isMyTank);
 
 					GameStatePlayer[uid].NetRead(ref inc, remoteTimeOffset, isMyTank);
 					GameStatePlayer[uid].SetEffect();
 					GameStatePlayer[uid].thisTransform.position = GameStatePlayer[uid].targetPosition3D;
-					GameStatePlayer[uid].SetLevel((int)GameStatePlayer[uid].curLEVEL, true);
+					GameStatePlayer[uid].SetLevel(GameStatePlayer[uid].curLEVEL, true);
 					if (PlayerNickName.ContainsKey(uid)) {
 						if (string.IsNullOrEmpty(PlayerNickName[uid])) {
 							RequestPlayerNameQueue.Enqueue(uid);
@@ -1399,9 +1396,8 @@ public class TankClient3 : MonoBehaviour {
 			}
 
 			inc.ReadPadBits();
-			Dictionary<uint, TankPlayer2>.ValueCollection allTanks = GameStatePlayer.Values;
 			List<uint> forDestroyList = new List<uint>();
-			foreach (TankPlayer2 t in allTanks) {
+			foreach (TankPlayer2 t in GameStatePlayer.Values) {
 				if (updatedUIDList.Contains(t.uid) == false) {
 					forDestroyList.Add(t.uid);
 				}
@@ -1420,57 +1416,56 @@ public class TankClient3 : MonoBehaviour {
 			uidamagetext.Init(isMe, value.ToString(), damageTextRoot, new Vector3(x, 0, z));
 		} else if (msgtype == (byte)ToClientPacketID.S_BULLET) {
 			uint commandType = inc.ReadUInt32(4);
-			uint socket = inc.ReadUInt32(MathUtils.MAX_UID_BIT);
+			uint uid = inc.ReadUInt32(MathUtils.MAX_UID_BIT);
 			float x = inc.ReadSingle();
 			float y = inc.ReadSingle();
 			float z = inc.ReadSingle();
-			int ttl = inc.ReadInt32(8);
-			int typeCode = inc.ReadInt32(8);
-			float angle = inc.ReadSignedSingle(8) * 180.0f;
-			int damage = inc.ReadInt32();
+			int bulletType = inc.ReadInt32(8);
+			int ownerType = inc.ReadInt32(8);
+			float angle = inc.ReadSignedSingle(MathUtils.ANGLE_BIT) * 180.0f;
+			int level = inc.ReadInt32();
 
 			Vector3 v = new Vector3(x, y, z);
-			float gap = 0;
+			float distance = 0;
 			if (myTank != null) {
-				Vector3 playerq = new Vector3(myTank.thisTransform.position.x, 1, myTank.thisTransform.position.z);
-				gap = Vector3.Distance(playerq, v);
+				Vector3 myTankPos = new Vector3(myTank.thisTransform.position.x, 1, myTank.thisTransform.position.z);
+				distance = Vector3.Distance(myTankPos, v);
 			}
 
-			if (BulletArray.ContainsKey(socket)) {
+			if (BulletArray.ContainsKey(uid)) {
 				if (commandType == NetTransform.REQ_CREATE) {
 
 				} else if (commandType == NetTransform.REQ_DESTROY_BY_HIT_BULLET) {
 					v.y = 0;
 					RaycastHit hit;
-					bool bHit = Physics.Raycast(v, Vector3.down, out hit, 2, (1 << LayerMask.NameToLayer("Floor")));
-					if (bHit) {
+					if (Physics.Raycast(v, Vector3.down, out hit, 2, (1 << LayerMask.NameToLayer("Floor")))) {
 						v.y = hit.point.y + 0.01f;
 					}
-					if (gap < 30) {
-						GameObject ttest2 = PrefabPreloader.preload_pooler["explosion"].FastSpawn(v, Quaternion.identity);
-						ttest2.transform.localScale = Vector3.one * GetExplosionScale(damage);
+					if (distance < 30) {
+						GameObject explosion = PrefabPreloader.preload_pooler["explosion"].FastSpawn(v, Quaternion.identity);
+						explosion.transform.localScale = Vector3.one * GetExplosionScale(level);
 					}
-					BulletArray[socket].willBeDestroy = true;
+					BulletArray[uid].willBeDestroy = true;
 				}
 			} else {
 				if (commandType == NetTransform.REQ_CREATE) {
-					if (gap < 30 && typeCode >= 1 && typeCode <= bulletPrefab.Length) {
-						GameObject ttest = LeanPool.Spawn(bulletPrefab[typeCode - 1], v, Quaternion.identity);
-						BulletArray[socket] = ttest.GetComponent<NetTransform>();
-						BulletArray[socket].uid = socket;
-						BulletArray[socket].thisTransform.position = v;
-						BulletArray[socket].NetRead(v, angle);
-						ttest.GetComponent<TankBulletTail>().Setup(ttl, damage);
+					if (distance < 30 && ownerType >= 1 && ownerType <= bulletPrefab.Length) {
+						GameObject bullet = LeanPool.Spawn(bulletPrefab[ownerType - 1], v, Quaternion.identity);
+						BulletArray[uid] = bullet.GetComponent<NetTransform>();
+						BulletArray[uid].uid = uid;
+						BulletArray[uid].thisTransform.position = v;
+						BulletArray[uid].NetRead(v, angle);
+						bullet.GetComponent<TankBulletTail>().Setup(bulletType, level);
 					}
 				} else if (commandType == NetTransform.REQ_DESTROY_BY_HIT_BULLET) {
-					if (gap < 30) {
-						GameObject ttest2 = PrefabPreloader.preload_pooler["explosion"].FastSpawn(v, Quaternion.identity);
-						ttest2.transform.localScale = Vector3.one * GetExplosionScale(damage);
+					if (distance < 30) {
+						GameObject explosion = PrefabPreloader.preload_pooler["explosion"].FastSpawn(v, Quaternion.identity);
+						explosion.transform.localScale = Vector3.one * GetExplosionScale(level);
 					}
 				} else if (commandType == NetTransform.REQ_DESTROY) {
-					if (gap < 30) {
-						GameObject ttest2 = PrefabPreloader.preload_pooler["explosion"].FastSpawn(v, Quaternion.identity);
-						ttest2.transform.localScale = Vector3.one * GetExplosionScale(damage);
+					if (distance < 30) {
+						GameObject explosion = PrefabPreloader.preload_pooler["explosion"].FastSpawn(v, Quaternion.identity);
+						explosion.transform.localScale = Vector3.one * GetExplosionScale(level);
 					}
 				}
 			}
@@ -1480,7 +1475,7 @@ public class TankClient3 : MonoBehaviour {
 				GameStatePlayer[uid].Fire();
 			}
 		} else if (msgtype == (byte)ToClientPacketID.S_ROTATE_CANNON) {
-			myTank.curTargetAngle = inc.ReadSignedSingle(8) * 180.0f + 180;
+			myTank.curTargetAngle = inc.ReadSignedSingle(MathUtils.ANGLE_BIT) * 180.0f + 180;
 		} else if (msgtype == (byte)ToClientPacketID.S_REMOVE_ITEM) {
 			int removeCount = inc.ReadInt32();
 			List<TankItem> itemList = ItemArray.Values.ToList();
@@ -1514,12 +1509,12 @@ public class TankClient3 : MonoBehaviour {
 
 			addCount = inc.ReadInt32();
 			for (int i = 0; i < addCount; i++) {
-				uint remotem = inc.ReadUInt32();
-				if (ItemArray.ContainsKey(remotem)) {
-					itemPreloader.FastDespawn(ItemArray[remotem].gameObject);
-					ItemArray.Remove(remotem);
+				uint itemUID = inc.ReadUInt32();
+				if (ItemArray.ContainsKey(itemUID)) {
+					itemPreloader.FastDespawn(ItemArray[itemUID].gameObject);
+					ItemArray.Remove(itemUID);
 				}
-				addItemBuffer.RemoveAll(ritem => ritem.GetUID() == remotem);
+				addItemBuffer.RemoveAll(ritem => ritem.GetUID() == itemUID);
 			}
 		} else if (msgtype == (byte)ToClientPacketID.S_READY_INIT_ITEM) {
 			int addCount = inc.ReadInt32();
@@ -1537,18 +1532,18 @@ public class TankClient3 : MonoBehaviour {
 		} else if (msgtype == (byte)ToClientPacketID.S_REQ_REMOVE_ITEM) {
 			int removeCount = inc.ReadInt32();
 			for (int i = 0; i < removeCount; i++) {
-				uint remotem = inc.ReadUInt32();
-				if (ItemArray.ContainsKey(remotem)) {
-					itemPreloader.FastDespawn(ItemArray[remotem].gameObject);
-					ItemArray.Remove(remotem);
+				uint itemUID = inc.ReadUInt32();
+				if (ItemArray.ContainsKey(itemUID)) {
+					itemPreloader.FastDespawn(ItemArray[itemUID].gameObject);
+					ItemArray.Remove(itemUID);
 				}
 			}
 		} else if (msgtype == (byte)ToClientPacketID.S_USE_ITEM) {
-			int iidx = inc.ReadInt32(8);
-			if (iidx < 0 || iidx >= GameDataContainer.itemData.Length) {
+			int itemIdx = inc.ReadInt32(8);
+			if (itemIdx < 0 || itemIdx >= GameDataContainer.itemData.Length) {
 				return;
 			}
-			ItemData iData = GameDataContainer.itemData[iidx];
+			ItemData iData = GameDataContainer.itemData[itemIdx];
 			lastItemTime = Time.time;
 			ShowNotifyMessageSmall(iData.languageId, Color.white, 2f, NotificationType.LOCTEXT, 1f, 260);
 			lastItem = iData;
@@ -1570,12 +1565,12 @@ public class TankClient3 : MonoBehaviour {
 				uint uid = inc.ReadUInt32(MathUtils.MAX_UID_BIT);
 				string nickName = inc.ReadString();
 				uint kill = inc.ReadUInt32();
-				int level_flag = inc.ReadInt32(8);
+				int flagIdx = inc.ReadInt32(8);
 				int level = 0;
 				float posx = inc.ReadSignedSingle(8);
 				float posy = inc.ReadSignedSingle(8);
 				totalUser += 1;
-				totalUserbyScore.Add(new PlayerScoreData { uid = uid, nickName = nickName, killCount = kill, flag_idx = level_flag, level = level, position = new Vector2(posx, posy) });
+				totalUserbyScore.Add(new PlayerScoreData { uid = uid, nickName = nickName, killCount = kill, flag_idx = flagIdx, level = level, position = new Vector2(posx, posy) });
 			}
 
 			int myRank = inc.ReadInt32();
@@ -1603,7 +1598,7 @@ public class TankClient3 : MonoBehaviour {
 
 			string rankList = string.Empty;
 			int rankCount = 0;
-			bool myShiesClub = false;
+			bool myTankListed = false;
 			for (; rankCount < MAX_RANK_COUNT; rankCount++) {
 				UITopRank rankUI = TotalPlayerRankList[rankCount];
 				if (totalUser <= rankCount) {
@@ -1613,22 +1608,22 @@ public class TankClient3 : MonoBehaviour {
 
 				bool isMe = false;
 				if (myTank && totalUserbyScore[rankCount].uid == myTank.uid) {
-					myShiesClub = true;
+					myTankListed = true;
 					isMe = true;
 				}
 
-				Sprite levelSprite = null;
+				Sprite flagSprite = null;
 
 				if (totalUserbyScore[rankCount].flag_idx >= 0 && totalUserbyScore[rankCount].flag_idx < flagIcons.Length)
 				{
-					levelSprite = flagIcons[totalUserbyScore[rankCount].flag_idx];
+					flagSprite = flagIcons[totalUserbyScore[rankCount].flag_idx];
 				}
 				else
 				{
-					levelSprite = flagIcons[0];
+					flagSprite = flagIcons[0];
 				}
 				
-				rankUI.SetRank(rankCount, (int)totalUserbyScore[rankCount].killCount, levelSprite, totalUserbyScore[rankCount].nickName, isMe);
+				rankUI.SetRank(rankCount, (int)totalUserbyScore[rankCount].killCount, flagSprite, totalUserbyScore[rankCount].nickName, isMe);
 				if (rankCount < 3) {
 					if (GameStatePlayer.ContainsKey(totalUserbyScore[rankCount].uid)) {
 						GameStatePlayer[totalUserbyScore[rankCount].uid].SetRankIcon(rankCount);
@@ -1650,14 +1645,14 @@ public class TankClient3 : MonoBehaviour {
 				}
 			}
 		} else if (msgtype == (byte)ToClientPacketID.S_TANKLEVEL) {
-			uint socket = inc.ReadUInt32(MathUtils.MAX_UID_BIT);
+			uint uid = inc.ReadUInt32(MathUtils.MAX_UID_BIT);
 			uint level = inc.ReadUInt32(8);
 			uint upgdmg = inc.ReadUInt32(8);
 			uint upgreload = inc.ReadUInt32(8);
 			uint upghp = inc.ReadUInt32(8);
 			uint upgsize = inc.ReadUInt32(8);
 			uint upgspeed = inc.ReadUInt32(8);
-			OnUpgradeInfo(socket, level, upgdmg, upgreload, upghp, true);
+			OnUpgradeInfo(uid, level, upgdmg, upgreload, upghp, true);
 		} else if (msgtype == (byte)ToClientPacketID.S_REMOVE_UID) {
 			int count = inc.ReadInt32();
 			for (int i = 0; i < count; i++) {
@@ -1672,8 +1667,8 @@ public class TankClient3 : MonoBehaviour {
 			}
 		} else if (msgtype == (byte)ToClientPacketID.S_KILLINFO) {
 			uint killcount = inc.ReadUInt32();
-			uint wc = inc.ReadUInt32();
-			bool canContinue = inc.ReadBoolean();
+			uint addKillCount = inc.ReadUInt32();
+			bool isBossKill = inc.ReadBoolean();
 			if (myTank != null) {
 				myTank.killcount = killcount;
 				bestScoreUpdated = BTPlayerData.Intance.BestKill < killcount;
@@ -1684,12 +1679,12 @@ public class TankClient3 : MonoBehaviour {
 				}
 			}
 		} else if (msgtype == (byte)ToClientPacketID.S_MyTankDIE) {
-			uint score2 = inc.ReadUInt32();
-			int wc = inc.ReadInt32();
-			string nickName = inc.ReadString();
-			bestScoreUpdated = BTPlayerData.Intance.BestKill < score2;
+			uint killCount = inc.ReadUInt32();
+			int level = inc.ReadInt32();
+			string killerName = inc.ReadString();
+			bestScoreUpdated = BTPlayerData.Intance.BestKill < killCount;
 			if (bestScoreUpdated) {
-				BTPlayerData.Intance.BestKill = (int)score2;
+				BTPlayerData.Intance.BestKill = (int)killCount;
 				BTPlayerData.Save();
 			}
 
