@@ -154,9 +154,9 @@ public class TankPlayer2 : MonoBehaviour
 		uid = inc.ReadUInt32(MathUtils.MAX_UID_BIT);
 		int dataIdx = inc.ReadInt32(8);
 		curSkin = inc.ReadInt32(8);
-		serverState.Angle = inc.ReadSignedSingle(8) * 180f + 180f;
-		serverState.TurretAngle = inc.ReadSignedSingle(8) * 180f + 180f;
-		serverState.TargetAngle = curTargetAngle = inc.ReadSignedSingle(8) * 180f + 180f;
+		serverState.Angle = inc.ReadSignedSingle(MathUtils.ANGLE_BIT) * 180f + 180f;
+		serverState.TurretAngle = inc.ReadSignedSingle(MathUtils.ANGLE_BIT) * 180f + 180f;
+		serverState.TargetAngle = curTargetAngle = inc.ReadSignedSingle(MathUtils.ANGLE_BIT) * 180f + 180f;
 		targetPosition = new Vector2(inc.ReadSingle(), inc.ReadSingle());
 		targetPosition3D = new Vector3(targetPosition.x, 0, targetPosition.y);
 		serverState.TargetPosition = targetPosition3D;
