@@ -58,8 +58,8 @@ public class UICommonNotification : UIPopupDlg
                 {
                         while (enumerator.MoveNext())
                         {
-                                UICommonNotification current = enumerator.Current;
-                                TankClient3.instance.CommonNotificationPool.FastDespawn(current.gameObject, 0f);
+                                UICommonNotification notification = enumerator.Current;
+                                TankClient3.instance.CommonNotificationPool.FastDespawn(notification.gameObject, 0f);
                         }
                 }
                 AllNotify.Clear();
@@ -67,8 +67,8 @@ public class UICommonNotification : UIPopupDlg
                 {
                         while (enumerator2.MoveNext())
                         {
-                                UICommonNotification current2 = enumerator2.Current;
-                                TankClient3.instance.CommonNotificationSmallPool.FastDespawn(current2.gameObject, 0f);
+                                UICommonNotification notification = enumerator2.Current;
+                                TankClient3.instance.CommonNotificationSmallPool.FastDespawn(notification.gameObject, 0f);
                         }
                 }
                 AllNotifySmall.Clear();
@@ -95,28 +95,28 @@ public class UICommonNotification : UIPopupDlg
                         {
                                 return;
                         }
-                        int num = AllNotifySmall.Count;
+                        int place = AllNotifySmall.Count;
                         using (Queue<UICommonNotification>.Enumerator enumerator = AllNotifySmall.GetEnumerator())
                         {
                                 while (enumerator.MoveNext())
                                 {
-                                        UICommonNotification current = enumerator.Current;
-                                        current.TargetOffsetY = RegionTrans.sizeDelta.y * (float)num;
-                                        num--;
+                                        UICommonNotification notification = enumerator.Current;
+                                        notification.TargetOffsetY = RegionTrans.sizeDelta.y * place;
+                                        place--;
                                 }
                                 return;
                         }
                 }
                 if (0 < AllNotify.Count)
                 {
-                        int num2 = AllNotify.Count;
+                        int place = AllNotify.Count;
                         using (Queue<UICommonNotification>.Enumerator enumerator2 = AllNotify.GetEnumerator())
                         {
                                 while (enumerator2.MoveNext())
                                 {
-                                        UICommonNotification current2 = enumerator2.Current;
-                                        current2.TargetOffsetY = RegionTrans.sizeDelta.y * (float)num2;
-                                        num2--;
+                                        UICommonNotification notification = enumerator2.Current;
+                                        notification.TargetOffsetY = RegionTrans.sizeDelta.y * place;
+                                        place--;
                                 }
                         }
                 }
