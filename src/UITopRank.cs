@@ -54,12 +54,9 @@ public class UITopRank : MonoBehaviour
                 {
                         imgFlag.enabled = false;
                 }
-                TextMeshProUGUI rankText = RankText;
                 // All three texts get topPlayerColor. The local player is marked only by the
                 // background.
-                Color textColor = (KillCount.color = topPlayerColor);
-                Color color = (PlayerName.color = textColor);
-                rankText.color = color;
+                RankText.color = PlayerName.color = KillCount.color = topPlayerColor;
                 if (isLocalPlayer)
                 {
                         bg.enabled = true;
