@@ -67,11 +67,11 @@ public class UIDamageText : MonoBehaviour
         /// </summary>
         private Vector2 WorldToCanvasPosition(RectTransform canvas, Camera camera, Vector3 position)
         {
-                Vector3 vector = camera.WorldToViewportPoint(position);
-                vector.x *= canvas.sizeDelta.x;
-                vector.y *= canvas.sizeDelta.y;
-                vector.x -= canvas.sizeDelta.x * canvas.pivot.x;
-                vector.y -= canvas.sizeDelta.y * canvas.pivot.y;
-                return vector;
+                Vector3 point = camera.WorldToViewportPoint(position);
+                point.x *= canvas.sizeDelta.x;
+                point.y *= canvas.sizeDelta.y;
+                point.x -= canvas.sizeDelta.x * canvas.pivot.x;
+                point.y -= canvas.sizeDelta.y * canvas.pivot.y;
+                return point;
         }
 }

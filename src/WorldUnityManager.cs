@@ -21,9 +21,9 @@ public class WorldUnityManager : MonoBehaviour {
     public static WorldUnityManager Instance { get {
             if (instance == null)
             {
-                GameObject obj = new GameObject("WorldUnityManager");
-                instance = obj.AddComponent<WorldUnityManager>();
-                // attach script to obj
+                GameObject managerObject = new GameObject("WorldUnityManager");
+                instance = managerObject.AddComponent<WorldUnityManager>();
+                // attach script to managerObject
 
             }
             return instance;
