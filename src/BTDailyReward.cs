@@ -62,18 +62,18 @@ public class BTDailyReward: MonoBehaviour
 
             // Each close of the draw popup triggers the next free draw until count draws are done.
             // With count 3, the first draw below plus two from here gives three draws in total.
-            BTMainUI.Instance.popups[17].GetComponent<BTGachaPopup>().OnComplete = () =>
+            BTMainUI.Instance.popups[(int)BTPOPUP.GETGACHA].GetComponent<BTGachaPopup>().OnComplete = () =>
             {
                 if (current < totalCount) {
-                    BTMainUI.Instance.popups[6].GetComponent<BTInventory>().GetFreeTank();
+                    BTMainUI.Instance.popups[(int)BTPOPUP.INVENTORY].GetComponent<BTInventory>().GetFreeTank();
                     current++;
                 } else {
                     // Clears the handler so later draws from other sources do not chain.
-                    BTMainUI.Instance.popups[17].GetComponent<BTGachaPopup>().OnComplete = null;
+                    BTMainUI.Instance.popups[(int)BTPOPUP.GETGACHA].GetComponent<BTGachaPopup>().OnComplete = null;
                 }
             };
 
-            BTMainUI.Instance.popups[6].GetComponent<BTInventory>().GetFreeTank();
+            BTMainUI.Instance.popups[(int)BTPOPUP.INVENTORY].GetComponent<BTInventory>().GetFreeTank();
         }
         else
         {

@@ -384,7 +384,7 @@ public class BTInventory : MonoBehaviour
         BTPlayerData.Save();
 
         // The target must be set before opening the popup, because its OnEnable reads it.
-        BTMainUI.Instance.popups[17].GetComponent<BTGachaPopup>().target = newData;
+        BTMainUI.Instance.popups[(int)BTPOPUP.GETGACHA].GetComponent<BTGachaPopup>().target = newData;
         BTMainUI.Instance.OpenPopup(BTPOPUP.GETGACHA);
         scrollToNew = true;
     }
@@ -396,7 +396,7 @@ public class BTInventory : MonoBehaviour
             MergeTank();
             // 업그레이드 팝업 넘기고
 
-            BTMainUI.Instance.popups[16].GetComponent<BTUpgradePopup>().target = upgradeData;
+            BTMainUI.Instance.popups[(int)BTPOPUP.GETUPGRADE].GetComponent<BTUpgradePopup>().target = upgradeData;
             BTMainUI.Instance.OpenPopup(BTPOPUP.GETUPGRADE);
         }
     }
@@ -414,7 +414,7 @@ public class BTInventory : MonoBehaviour
             // Rebuilds the merge list for the new level and refreshes the main inventory so the
             // removed tank disappears.
             Setup(upgradeData.uid);
-            BTMainUI.Instance.popups[6].GetComponent<BTInventory>().Setup();
+            BTMainUI.Instance.popups[(int)BTPOPUP.INVENTORY].GetComponent<BTInventory>().Setup();
             BTMainUI.Instance.ClosePopup();
             BTPlayerData.Save();
         }

@@ -40,7 +40,7 @@ public class BTInventoryItem : MonoBehaviour
             stateBG.SetActive(true);
             stateText.SetActive(true);
 
-            BTMainUI.Instance.popups[6].GetComponent<BTInventory>().SelectTank(this);
+            BTMainUI.Instance.popups[(int)BTPOPUP.INVENTORY].GetComponent<BTInventory>().SelectTank(this);
         }
         // 합성
         else if (itemType == 1)
@@ -54,8 +54,8 @@ public class BTInventoryItem : MonoBehaviour
 
             // A merge candidate tap selects it as material and merges at once, with no
             // confirmation.
-            BTMainUI.Instance.popups[7].GetComponent<BTInventory>().SelectTank(this);
-            BTMainUI.Instance.popups[7].GetComponent<BTInventory>().MergeTankPopup();
+            BTMainUI.Instance.popups[(int)BTPOPUP.MERGE].GetComponent<BTInventory>().SelectTank(this);
+            BTMainUI.Instance.popups[(int)BTPOPUP.MERGE].GetComponent<BTInventory>().MergeTankPopup();
         }
     }
 

@@ -130,7 +130,7 @@ public class BTRankRewardPopup : MonoBehaviour, IEnhancedScrollerDelegate
 			}
 			else
 			{
-				BTMainUI.Instance.popups[6].GetComponent<BTInventory>().GetFreeTank(rewardItem.rankdata.rewardValue);
+				BTMainUI.Instance.popups[(int)BTPOPUP.INVENTORY].GetComponent<BTInventory>().GetFreeTank(rewardItem.rankdata.rewardValue);
 			}
 	}
 
@@ -154,8 +154,8 @@ public class BTRankRewardPopup : MonoBehaviour, IEnhancedScrollerDelegate
 				else
 				{
 					
-					BTInventory inventory = BTMainUI.Instance.popups[6].GetComponent<BTInventory>();
-					BTGachaPopup gachapopup = BTMainUI.Instance.popups[17].GetComponent<BTGachaPopup>();
+					BTInventory inventory = BTMainUI.Instance.popups[(int)BTPOPUP.INVENTORY].GetComponent<BTInventory>();
+					BTGachaPopup gachapopup = BTMainUI.Instance.popups[(int)BTPOPUP.GETGACHA].GetComponent<BTGachaPopup>();
 					int current = 1;
 					// The first completion grants the second tank; the next one unhooks the
 					// handler, so exactly two tanks are given.

@@ -245,7 +245,7 @@ public class Mission3Day
 
 		BTMainUI.Instance.ClosePopup();
 
-		BTMainUI.Instance.popups[6].GetComponent<BTInventory>().GetFreeTank(5);
+		BTMainUI.Instance.popups[(int)BTPOPUP.INVENTORY].GetComponent<BTInventory>().GetFreeTank(5);
 	}
 
 	public void CloseMission()
