@@ -9,7 +9,7 @@ public class XcSingleton<T> where T : class, new()
     /// <summary>
     /// Volatile so a thread that skips the lock still sees the instance another thread published.
     /// </summary>
-    private static volatile T m_instance = (T)(object)null;
+    private static volatile T m_instance = null;
 
     public static T Instance
     {
