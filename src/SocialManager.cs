@@ -222,8 +222,6 @@ public class SocialManager
     public static string GetLeaderBoardID(int idx)
     {
         // Returns an empty string for any idx.
-        string result = string.Empty;
-
-        return result;
+        return string.Empty;
     }
 }
