@@ -63,17 +63,17 @@ public class CommonObtainDirector : MonoBehaviour
         lazyRemove.Clear();
         // Finished or nulled iterators are collected first and removed after the loop, so the list
         // is never changed while it is being walked.
-        for (int i = etors.Count, n = 0; i > n; ++n)
+        for (int count = etors.Count, i = 0; count > i; ++i)
         {
-            if (null == etors[n] || false == etors[n].MoveNext())
+            if (null == etors[i] || false == etors[i].MoveNext())
             {
-                lazyRemove.Add(etors[n]);
+                lazyRemove.Add(etors[i]);
             }
         }
 
-        for (int i = lazyRemove.Count, n = 0; i > n; ++n)
+        for (int count = lazyRemove.Count, i = 0; count > i; ++i)
         {
-            etors.Remove(lazyRemove[n]);
+            etors.Remove(lazyRemove[i]);
         }
     }
 
@@ -85,9 +85,9 @@ public class CommonObtainDirector : MonoBehaviour
     public void ClearAll()
     {
         // Cleared iterators stop where they are, and their onComplete is never called.
-        for (int i = etors.Count, n = 0; i > n; ++n)
+        for (int count = etors.Count, i = 0; count > i; ++i)
         {
-            etors[n] = null;
+            etors[i] = null;
         }
         etors.Clear();
     }
@@ -106,8 +106,7 @@ public class CommonObtainDirector : MonoBehaviour
 	IEnumerator crtGeneral(Transform target, Vector3 startPos, Vector3 endPos, float period, float sphereRadius, Action onComplete, Action<float> onUpdate = null)
     {
 		//z-order통제
-		var zOffset = endPos.z;
-        startPos.z = zOffset;
+        startPos.z = endPos.z;
         // Motion is planar: both ends are flattened to z = 0.
         endPos.z = startPos.z = 0;
 
