@@ -186,16 +186,16 @@ public class ResUtil
     {
         string strResult = string.Empty;
         sourcePath = sourcePath.ToLower();
-        string[] attestation = sourcePath.Split('/');
-        bool bAttest = false;
+        string[] folders = sourcePath.Split('/');
+        bool afterResources = false;
 
-        foreach (string str in attestation)
+        foreach (string str in folders)
         {
-            if (bAttest)
+            if (afterResources)
                 strResult += str + "/";
 
             if (str.CompareTo("resources") == 0)
-                bAttest = true;
+                afterResources = true;
         }
         strResult += strName;
 
