@@ -75,13 +75,13 @@ public class Mission3Day
 	/// Kills count only on days 0 to 2 and are capped at that day's running total. For example, on
 	/// day 1 with 20 kills, adding 10 stores 25.
 	/// </summary>
-	public void AddKill(int i = 1)
+	public void AddKill(int kills = 1)
 	{
 		int index = GetCurrentDay();
 
 		if (index < 3 && index > -1)
 		{
-			missionKill.intValue = Mathf.Min(missionTargetTotal[index], missionKill.intValue + i);
+			missionKill.intValue = Mathf.Min(missionTargetTotal[index], missionKill.intValue + kills);
 		}
 	}
 
