@@ -20,7 +20,7 @@ public class GameDataObject : ScriptableObject
     /// Scans every record without breaking, so with duplicate ids the last match wins. An unknown
     /// id falls back to the first record. An empty array returns null.
     /// </summary>
-    public TankData GetTankRecord( string index )
+    public TankData GetTankRecord( string id )
     {
         TankData tankData = null;
 
@@ -34,7 +34,7 @@ public class GameDataObject : ScriptableObject
 
         for ( int i = 0; i < cnt; ++i )
         {
-            if ( data.tankData[ i ].id == index )
+            if ( data.tankData[ i ].id == id )
             {
                 tankData = data.tankData[ i ];
             }
@@ -46,7 +46,7 @@ public class GameDataObject : ScriptableObject
 
         if ( null == tankData )
         {
-            Debug.LogError( "GameDataObejct::GetTankRecord() [ NotFound Data " + index + " ]" );
+            Debug.LogError( "GameDataObejct::GetTankRecord() [ NotFound Data " + id + " ]" );
             tankData = data.tankData[ 0 ];
         }
 
