@@ -67,20 +67,20 @@ public class BTInventory : MonoBehaviour
         {
             // Built once from the weights in the tank table. The selected index is the position in
             // tankData, not the tank id.
-            var tmp = new WeightedSelector<int>(null);
+            var weights = new WeightedSelector<int>(null);
             int index = 0;
 
             foreach (var tank in BTMainUI.Instance.gamedata.data.tankData)
             {
-                tmp.Add(index, tank.gacha_weight);
+                weights.Add(index, tank.gacha_weight);
                 index++;
             }
 
             // Must run after every Add and before building the selector, or the draws use stale
             // totals.
-            tmp.CalculateCumulativeWeights();
+            weights.CalculateCumulativeWeights();
 
-            tankSelector = new SingleSelector<int>(tmp);
+            tankSelector = new SingleSelector<int>(weights);
         }
     }
 
