@@ -28,8 +28,8 @@ public class BTRankUp : MonoBehaviour
 
 		rootAnimator.SetTrigger("rankup");
 
-		int before = BTPlayerData.Intance.currentRank;
-		rankicon1.sprite = BTMainUI.Instance.rankIcons[before -1];
-		rankicon2.sprite = BTMainUI.Instance.rankIcons[before ];
+		int rank = BTPlayerData.Intance.currentRank;
+		rankicon1.sprite = BTMainUI.Instance.rankIcons[rank -1];
+		rankicon2.sprite = BTMainUI.Instance.rankIcons[rank ];
 	}
 }
