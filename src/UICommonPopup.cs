@@ -22,7 +22,7 @@ public class UICommonPopup : UIPopupDlg
 
         private float timer;
 
-        private int lastTime;
+        private int secondsLeft;
 
         private string currentMessage;
 
@@ -51,7 +51,7 @@ public class UICommonPopup : UIPopupDlg
         {
                 // The countdown uses whole seconds, so 5.9 becomes 5 and values under 1 give 0,
                 // which never fires.
-                lastTime = (int)timerClose;
+                secondsLeft = (int)timerClose;
                 timer = 0f;
                 currentMessage = msg;
                 currentType = pType;
@@ -77,7 +77,7 @@ public class UICommonPopup : UIPopupDlg
                                 btnYES.gameObject.SetActive(true);
                                 btnNO.gameObject.SetActive(true);
                                 // The remaining seconds go on a second line under the message.
-                                textMessageBox.text = currentMessage + "\n" + lastTime;
+                                textMessageBox.text = currentMessage + "\n" + secondsLeft;
                                 break;
                         case CommonPopupType.WAITING:
                                 btnOK.gameObject.SetActive(false);
@@ -102,10 +102,10 @@ public class UICommonPopup : UIPopupDlg
                                 timer -= 1f;
                                 // Once it reaches 0 it stays there, so the timeout fires only
                                 // once.
-                                if (lastTime > 0)
+                                if (secondsLeft > 0)
                                 {
-                                        lastTime--;
-                                        if (lastTime == 0)
+                                        secondsLeft--;
+                                        if (secondsLeft == 0)
                                         {
                                                 // With a callback, the popup stays open unless the
                                                 // callback closes it. Without one, it closes itself.
@@ -120,7 +120,7 @@ public class UICommonPopup : UIPopupDlg
                                         }
                                         else
                                         {
-                                                textMessageBox.text = currentMessage + "\n" + lastTime;
+                                                textMessageBox.text = currentMessage + "\n" + secondsLeft;
                                         }
                                 }
                         }
