@@ -34,7 +34,7 @@ public class ResUtil
             return null;
         }
 
-        GameObject goIns = Object.Instantiate(goRes) as GameObject;
+        GameObject goIns = Object.Instantiate(goRes);
         if (null == goIns)
         {
             Debug.LogError("ResUtil::CreateGameObject() Instantiate [ null == goIns ] path : " + _path);
