@@ -72,14 +72,14 @@ public class TankUpgradeSet2 : MonoBehaviour
                 if (isPreview)
                 {
                         // Preview reaches scale 5 at level 49. For example, level 0 gives 1.
-                        bodyTransform.localScale = ((float)level / 49f * 4f + 1f) * Vector3.one;
+                        bodyTransform.localScale = (level / 49f * 4f + 1f) * Vector3.one;
                         return;
                 }
-                // TANK_SIZE_MAX is a percentage. For example, 300 gives num 3 and num2 2, so level
+                // TANK_SIZE_MAX is a percentage. For example, 300 gives maxScale 3 and growth 2, so level
                 // 49 scales to 3. Values at or below 100 clamp the growth to 0, keeping scale 1.
-                float num = TankClient3.instance.TANK_SIZE_MAX / 100f;
-                float num2 = Mathf.Max(num - 1f, 0f);
-                bodyTransform.localScale = ((float)level / 49f * num2 + 1f) * Vector3.one;
+                float maxScale = TankClient3.instance.TANK_SIZE_MAX / 100f;
+                float growth = Mathf.Max(maxScale - 1f, 0f);
+                bodyTransform.localScale = (level / 49f * growth + 1f) * Vector3.one;
         }
 
         /// <summary>
@@ -89,8 +89,8 @@ public class TankUpgradeSet2 : MonoBehaviour
         [ContextMenu("set sortinglayer")]
         public void setSortingLayer()
         {
-                Renderer[] componentsInChildren = GetComponentsInChildren<Renderer>();
-                foreach (Renderer renderer in componentsInChildren)
+                Renderer[] renderers = GetComponentsInChildren<Renderer>();
+                foreach (Renderer renderer in renderers)
                 {
                         renderer.sortingOrder = sortingLayer;
                 }
@@ -112,19 +112,19 @@ public class TankUpgradeSet2 : MonoBehaviour
                 // Rotation is reset before reading bounds so the world-space Renderer bounds match
                 // the unrotated body.
                 bodyTransform.localRotation = Quaternion.identity;
-                Transform transform = base.transform.Find("Body");
-                Bounds bounds = transform.GetComponent<Renderer>().bounds;
+                Transform body = base.transform.Find("Body");
+                Bounds bounds = body.GetComponent<Renderer>().bounds;
                 // The bounds centre is stored relative to the body's local position.
                 bodyBound = new Bounds(bounds.center - bodyTransform.localPosition, bounds.size);
                 Transform firePointTransform = null;
                 // Takes the first "FirePoint" in hierarchy order. If there is none, the fire
                 // point's trans stays null.
-                Transform[] componentsInChildren = GetComponentsInChildren<Transform>();
-                foreach (Transform transform2 in componentsInChildren)
+                Transform[] children = GetComponentsInChildren<Transform>();
+                foreach (Transform child in children)
                 {
-                        if (transform2.gameObject.name == "FirePoint")
+                        if (child.gameObject.name == "FirePoint")
                         {
-                                firePointTransform = transform2;
+                                firePointTransform = child;
                                 break;
                         }
                 }
@@ -147,8 +147,7 @@ public class TankUpgradeSet2 : MonoBehaviour
                 // Casts down from one unit above the pivot for two units, so ground is found
                 // within one unit above or below. 256 is the mask bit for layer 8 only. On a miss,
                 // position and tilt are left unchanged.
-                bool flag = Physics.Raycast(thisTransform.position + Vector3.up, Vector3.down, out hit, 2f, 256);
-                if (flag)
+                if (Physics.Raycast(thisTransform.position + Vector3.up, Vector3.down, out hit, 2f, 256))
                 {
                         float y = thisTransform.eulerAngles.y;
                         temp = thisTransform.position;
@@ -157,16 +156,16 @@ public class TankUpgradeSet2 : MonoBehaviour
                         // Projects forward onto the ground plane so LookRotation gets a forward
                         // perpendicular to the surface normal used as up.
                         temp = thisTransform.forward - Vector3.Dot(thisTransform.forward, hit.normal) * hit.normal;
-                        Quaternion quaternion = Quaternion.LookRotation(temp, hit.normal);
+                        Quaternion rotation = Quaternion.LookRotation(temp, hit.normal);
                         // Eases the tilt instead of snapping. At 60 fps t is about 0.067 per
                         // frame, and Quaternion.Lerp clamps t above 1.
-                        quaternion = Quaternion.Lerp(thisTransform.rotation, quaternion, Time.deltaTime * 4f);
-                        temp = quaternion.eulerAngles;
+                        rotation = Quaternion.Lerp(thisTransform.rotation, rotation, Time.deltaTime * 4f);
+                        temp = rotation.eulerAngles;
                         // Restores the original yaw so the ground only sets pitch and roll, never
                         // heading.
                         temp.y = y;
-                        quaternion.eulerAngles = temp;
-                        thisTransform.rotation = quaternion;
+                        rotation.eulerAngles = temp;
+                        thisTransform.rotation = rotation;
                 }
         }
 }
