@@ -42,7 +42,7 @@ public class TGCameraControl : MonoBehaviour
         {
                 if (isMouseDown)
                 {
-                        if ((bool)selectedTankControl)
+                        if (selectedTankControl)
                         {
                                 ray = Camera.main.ScreenPointToRay(Input.mousePosition);
                                 if (Physics.Raycast(ray, out hit))
@@ -52,10 +52,10 @@ public class TGCameraControl : MonoBehaviour
                                         // from above, matching Euler y. It reduces to atan2(v.x,
                                         // v.z), so height is ignored. For example, a target along
                                         // +X gives 90.
-                                        float num = AngleSigned(v, Vector3.forward, Vector3.down);
+                                        float yaw = AngleSigned(v, Vector3.forward, Vector3.down);
                                         sprArrow.enabled = true;
                                         arrowPoint.position = selectedTankControl.transform.position;
-                                        arrowPoint.rotation = Quaternion.Euler(0f, num, 0f);
+                                        arrowPoint.rotation = Quaternion.Euler(0f, yaw, 0f);
                                         // Arrow length is the full 3D distance, including any
                                         // height difference.
                                         arrowPoint.localScale = new Vector3(1f, 1f, v.magnitude);
@@ -87,11 +87,11 @@ public class TGCameraControl : MonoBehaviour
                                 // the current selection as it is.
                                 if (hit.collider.tag == "tank")
                                 {
-                                        TankControl component = hit.collider.GetComponent<TankControl>();
-                                        if ((bool)component)
+                                        TankControl tankControl = hit.collider.GetComponent<TankControl>();
+                                        if (tankControl)
                                         {
-                                                selectedTankControl = component;
-                                                component.SetSelected(true);
+                                                selectedTankControl = tankControl;
+                                                tankControl.SetSelected(true);
                                         }
                                 }
                                 else if (hit.collider.tag == "ground")
@@ -108,7 +108,7 @@ public class TGCameraControl : MonoBehaviour
                         {
                                 // The target marker moves even when no tank is selected.
                                 targetPoint.position = lastTargetPoint;
-                                if ((bool)selectedTankControl)
+                                if (selectedTankControl)
                                 {
                                         selectedTankControl.SetTarget(lastTargetPoint);
                                 }
@@ -139,9 +139,9 @@ public class TGCameraControl : MonoBehaviour
                 }
                 if (isMouseDown)
                 {
-                        Vector2 vector = mouseLastPos - (Vector2)Input.mousePosition;
+                        Vector2 drag = mouseLastPos - (Vector2)Input.mousePosition;
                         mouseLastPos = Input.mousePosition;
-                        base.transform.position += Vector3.right * vector.x / Screen.dpi;
+                        base.transform.position += Vector3.right * drag.x / Screen.dpi;
                 }
         }
 
