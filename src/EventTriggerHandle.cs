@@ -34,12 +34,12 @@ public class EventTriggerHandle : MonoBehaviour
                 {
                         newListner(evtData);
                 });
-                EventTrigger.Entry item = new EventTrigger.Entry
+                EventTrigger.Entry entry = new EventTrigger.Entry
                 {
                         eventID = evtTriggerType,
                         callback = triggerEvent
                 };
-                evtTrigger.triggers.Add(item);
+                evtTrigger.triggers.Add(entry);
         }
 
         public void RemoveListner(EventTriggerType evtTriggerType)
