@@ -30,25 +30,25 @@ public class UGUIUVAnimation : MonoBehaviour
                 // Distinct u and v values, sorted so the ends give the sprite's rect in the atlas,
                 // whatever its vertex count. For example, u in {0.25, 0.5} gives x 0.25 and width
                 // z 0.25.
-                HashSet<float> hashSet = new HashSet<float>();
-                HashSet<float> hashSet2 = new HashSet<float>();
+                HashSet<float> uSet = new HashSet<float>();
+                HashSet<float> vSet = new HashSet<float>();
                 for (int i = 0; ImageInst.sprite.uv.Length > i; i++)
                 {
-                        hashSet.Add(ImageInst.sprite.uv[i].x);
-                        hashSet2.Add(ImageInst.sprite.uv[i].y);
+                        uSet.Add(ImageInst.sprite.uv[i].x);
+                        vSet.Add(ImageInst.sprite.uv[i].y);
                 }
-                List<float> list = new List<float>(hashSet);
-                List<float> list2 = new List<float>(hashSet2);
-                list.Sort();
-                list2.Sort();
-                ((Graphic)ImageInst).material = UVAnimationMatCopy = new Material(UVAnimationMat);
-                UVRectInfo.x = list[0];
-                UVRectInfo.y = list2[0];
-                UVRectInfo.z = list[list.Count - 1] - list[0];
-                UVRectInfo.w = list2[list2.Count - 1] - list2[0];
-                ((Graphic)ImageInst).material.SetVector("_UVRectInfo", UVRectInfo);
+                List<float> uValues = new List<float>(uSet);
+                List<float> vValues = new List<float>(vSet);
+                uValues.Sort();
+                vValues.Sort();
+                ImageInst.material = UVAnimationMatCopy = new Material(UVAnimationMat);
+                UVRectInfo.x = uValues[0];
+                UVRectInfo.y = vValues[0];
+                UVRectInfo.z = uValues[uValues.Count - 1] - uValues[0];
+                UVRectInfo.w = vValues[vValues.Count - 1] - vValues[0];
+                ImageInst.material.SetVector("_UVRectInfo", UVRectInfo);
                 updateMaterialPropeties();
-                ((Graphic)ImageInst).SetMaterialDirty();
+                ImageInst.SetMaterialDirty();
         }
 
         private void OnDestroy()
@@ -59,13 +59,13 @@ public class UGUIUVAnimation : MonoBehaviour
 
         private void LateUpdate()
         {
-                bool flag = false;
+                bool changed = false;
                 // The material is only written when the mask or ratio changed since the last
                 // frame.
                 if (prevUVAnimMask != UVAnimMask)
                 {
                         prevUVAnimMask = UVAnimMask;
-                        flag |= true;
+                        changed |= true;
                 }
                 if (prevUVAnimRatio != UVAnimRatio)
                 {
@@ -73,9 +73,9 @@ public class UGUIUVAnimation : MonoBehaviour
                         // 1.
                         UVAnimRatio = Mathf.Clamp01(UVAnimRatio);
                         prevUVAnimRatio = UVAnimRatio;
-                        flag |= true;
+                        changed |= true;
                 }
-                if (flag)
+                if (changed)
                 {
                         updateMaterialPropeties();
                 }
@@ -88,6 +88,6 @@ public class UGUIUVAnimation : MonoBehaviour
                 UVPlayInfo.z = UVAnimRatio;
                 // w is unused and always 0.
                 UVPlayInfo.w = 0f;
-                ((Graphic)ImageInst).material.SetVector("_UVPlayInfo", UVPlayInfo);
+                ImageInst.material.SetVector("_UVPlayInfo", UVPlayInfo);
         }
 }
