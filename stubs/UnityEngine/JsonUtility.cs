@@ -39,9 +39,8 @@ namespace UnityEngine
                 {
                     if (!Serialized(f)) continue;
                     var p = info.CreateJsonPropertyInfo(f.FieldType, f.Name);
-                    FieldInfo field = f;
-                    p.Get = o => field.GetValue(o);
-                    p.Set = (o, v) => field.SetValue(o, v);
+                    p.Get = o => f.GetValue(o);
+                    p.Set = (o, v) => f.SetValue(o, v);
                     info.Properties.Add(p);
                 }
             }
